@@ -1,0 +1,33 @@
+using AzureStorageManager.ViewModels;
+using System.Windows.Controls;
+using System.Windows;
+
+namespace AzureStorageManager.UIControls
+{
+    /// <summary>
+    /// Interaction logic for QueueSASControl.xaml
+    /// </summary>
+    public partial class QueueSASControl : UserControl
+    {
+        public QueueSASControl()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Null unless DataContext is a QueuePropertiesViewModel, which Generate requires.
+        /// </summary>
+        QueuePropertiesViewModel Properties
+        {
+            get { return DataContext as QueuePropertiesViewModel; }
+        }
+
+        /// <summary>
+        /// Runs synchronously on the UI thread; the button is not disabled meanwhile.
+        /// </summary>
+        private void btnGenerate_Click(object sender, RoutedEventArgs e)
+        {
+            Properties.GenerateUrlWithSASToken();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AzureStorageManager.Utilities
+{
+    class ObjectSqlScriptGenerator<T>
+    {
+    }
+}

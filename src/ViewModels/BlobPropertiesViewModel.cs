@@ -1,0 +1,233 @@
+using Microsoft.WindowsAzure.Storage.Blob;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace AzureStorageManager.ViewModels
+{
+    /// <summary>
+    /// Properties view for one blob. It lists the blob's properties and metadata, builds SAS links
+    /// and queues metadata saves as jobs.
+    /// </summary>
+    internal class BlobPropertiesViewModel : Properties.BlobPropertiesViewModelBase
+    {
+        private long blobLength = 0;
+        private bool canCalcBillableSize = false;
+        /// <summary>
+        /// -1 means the billable size is not known yet. Non-page blobs replace it with their length
+        /// when loading.
+        /// </summary>
+        private long _billableSize = -1;
+
+        protected ObservableCollection<SharedAccessPolicyForContainerViewModel> collectionGroupPolicies;
+        private SharedAccessPolicyForContainerViewModel selectedGroupPolicy;
+
+        public BlobPropertiesViewModel(CloudFileViewModel vmBlob)
+        {
+            Blob = vmBlob;
+            // Only page blobs get the billable-size calculation. For other blobs the billable size
+            // is just the length.
+            canCalcBillableSize = vmBlob is PageBlobViewModel;            
+        }
+
+        /// <summary>
+        /// Gets the blob whose properties will be displayed.
+        /// </summary>
+        public CloudFileViewModel Blob { get; private set; }
+
+        /// <summary>
+        /// Gets or sets the length of the blob.
+        /// </summary>
+        public long BlobLength
+        {
+            get
+            {
+                return blobLength;
+            }
+            set
+            {
+                // An unchanged value raises no PropertyChanged, as in the other setters.
+                if (blobLength == value)
+                {
+                    return;
+                }
+
+                blobLength = value;
+                RaisePropertyChanged("BlobLength");
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the page blob's billable size.
+        /// </summary>
+        public long BillableSize
+        {
+            get
+            {
+                return _billableSize;
+            }
+
+            set
+            {
+                if (_billableSize == value)
+                {
+                    return;
+                }
+
+                _billableSize = value;
+                RaisePropertyChanged("BillableSize");
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether to calc billable size.
+        /// </summary>
+        public bool CanCalcBillableSize
+        {
+            get
+            {
+                return canCalcBillableSize;
+            }
+
+            set
+            {
+                if (canCalcBillableSize == value)
+                {
+                    return;
+                }
+
+                canCalcBillableSize = value;
+                RaisePropertyChanged("CanCalcBillableSize");
+            }
+        }
+
+        public ObservableCollection<SharedAccessPolicyForContainerViewModel> GroupPolicies
+        {
+            get
+            {
+                // Taken once from the nearest ContainerViewModel up the parent chain, then cached
+                // for later calls.
+                if (collectionGroupPolicies == null)
+                {
+                    TreeItemViewModel tmpVM = Blob.Parent;
+                    while (!(tmpVM is ContainerViewModel))
+                    {
+                        tmpVM = tmpVM.Parent;
+                    }
+
+                    if (tmpVM is ContainerViewModel)
+                    {
+                        ContainerViewModel vm = tmpVM as ContainerViewModel;
+                        collectionGroupPolicies = vm.Properties.GroupPolicies;
+                    }
+                }
+
+                return collectionGroupPolicies;
+            }
+        }
+
+        public SharedAccessPolicyForContainerViewModel SelectedGroupPolicy
+        {
+            get
+            {
+                return selectedGroupPolicy;
+            }
+            set
+            {
+                if (selectedGroupPolicy == value)
+                {
+                    return;
+                }
+
+                selectedGroupPolicy = value;
+                RaisePropertyChanged("SelectedGroupPolicy");
+            }
+        }
+
+        public override void BackgroundLoading()
+        {
+            // Cleared first so that reloading does not append to the previous list.
+            this.lstProperties.Clear();
+            Microsoft.WindowsAzure.Storage.Blob.BlobProperties blobProperties = Blob.Properties;
+
+            ListProperties(blobProperties);
+
+            // Page blobs keep their billable size for the separate calculation.
+            if (!(Blob is PageBlobViewModel))
+            {
+                BillableSize = blobProperties.Length;
+            }
+
+            BlobLength = blobProperties.Length;
+
+            // Metadata is listed only after FetchAttributes. The properties and length above were
+            // read from Blob.Properties before that call.
+            Blob.FetchAttributes();
+            ListMetadata(Blob.Metadata);
+        }
+
+        public string GetUriWithSASToken(SharedAccessBlobPolicy policy, SharedAccessBlobHeaders headers, string groupPolicyIdentifier, Microsoft.WindowsAzure.Storage.SharedAccessProtocol? protocols, Microsoft.WindowsAzure.Storage.IPAddressOrRange ipAddressOrRange)
+        {
+            return this.Blob.GetUriWithSASToken(policy, headers, groupPolicyIdentifier, protocols, ipAddressOrRange);
+        }
+
+        public override void GenerateUriWithSASToken()
+        {
+            // The "(None)" entry counts the same as no selection.
+            string groupPolicyIdentifier = SelectedGroupPolicy == null || "(None)".Equals(SelectedGroupPolicy.Key) ? null : SelectedGroupPolicy.Key;
+            SharedAccessBlobPolicy policy = null;
+
+            if (String.IsNullOrWhiteSpace(groupPolicyIdentifier))
+            {
+                policy = new SharedAccessBlobPolicy()
+                {
+                    Permissions = this.Permissions,
+                    SharedAccessExpiryTime = this.SharedAccessExpiryTime == null ? (DateTimeOffset?)null : (DateTimeOffset)this.SharedAccessExpiryTime,
+                    SharedAccessStartTime = this.SharedAccessStartTime == null ? (DateTimeOffset?)null : (DateTimeOffset)this.SharedAccessStartTime
+                };
+                this.UriWithSASToken = GetUriWithSASToken(policy, null, null, protocols, IPAddressOrRange);
+            }
+            else
+            {
+                // Permissions are left out so they come from the stored access policy. Start and
+                // expiry still go into the token.
+                policy = new SharedAccessBlobPolicy()
+                {
+                    SharedAccessExpiryTime = this.SharedAccessExpiryTime == null ? (DateTimeOffset?)null : (DateTimeOffset)this.SharedAccessExpiryTime,
+                    SharedAccessStartTime = this.SharedAccessStartTime == null ? (DateTimeOffset?)null : (DateTimeOffset)this.SharedAccessStartTime                    
+                };
+                this.UriWithSASToken = GetUriWithSASToken(policy, null, groupPolicyIdentifier, protocols, IPAddressOrRange);
+            }            
+        }
+
+        public async override System.Threading.Tasks.Task UpdateMetadata()
+        {
+            Dictionary<string, string> dicMetadata = new Dictionary<string, string>();
+
+            foreach (MetadataViewModel mdVM in Metadata)
+            {
+                // Rows with a blank key or value are dropped. Keys are trimmed, but values are
+                // kept as typed.
+                if (!String.IsNullOrWhiteSpace(mdVM.Key) && !String.IsNullOrWhiteSpace(mdVM.Value))
+                {
+                    string key = mdVM.Key.Trim();
+                    // When keys repeat after trimming, the first row wins. The dictionary
+                    // comparison is case-sensitive, so "a" and "A" are both kept.
+                    if (!dicMetadata.ContainsKey(key))
+                    {
+                        dicMetadata.Add(key, mdVM.Value);
+                    }                                            
+                }                
+            }
+
+            AzureStorageManager.ViewModels.Jobs.JobUpdateBlobMetadataViewModel jobUpdateBlobMetadataVM = new Jobs.JobUpdateBlobMetadataViewModel()
+            {
+                Blob = this.Blob,
+                Metadata = dicMetadata
+            };
+
+            // The save runs as a job through the main view model, not directly here.
+            await ViewModelLocator.Main.AddJobAndRunAsync(jobUpdateBlobMetadataVM);
+        }
+    }
+}

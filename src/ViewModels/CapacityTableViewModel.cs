@@ -1,0 +1,60 @@
+namespace AzureStorageManager.ViewModels
+{
+    using System.Collections.Generic;
+    using Microsoft.WindowsAzure.Storage;
+    using Microsoft.WindowsAzure.Storage.Analytics;
+    using Microsoft.WindowsAzure.Storage.Table;
+
+    using ViewModels.Blobs;
+    using ViewModels.Tables;
+
+    /// <summary>
+    /// Shows the analytics capacity table under a storage account. The table comes from the
+    /// account's analytics client, not from a user table list.
+    /// </summary>
+    internal class CapacityTableViewModel : TableViewModel
+    {
+
+        #region Fields
+        internal List<TableEntityViewModel> lstItems = new List<TableEntityViewModel>();
+        #endregion
+        #region Ctor
+        public CapacityTableViewModel(StorageViewModel vmStorage)
+        {
+            // Parent must be a StorageViewModel; BackgroundLoading casts it and reads its
+            // connection string.
+            Parent = vmStorage; 
+        }
+        #endregion
+        #region Name {get;set;}
+        /// <summary>
+        /// The display name is fixed; assigning Name only stores the base value and the getter
+        /// still returns this text.
+        /// </summary>
+        public override string Name { get => "Capacity Metrics"; set => base.Name = value; }
+        #endregion
+        #region Com Properties
+        public CloudAnalyticsClient AnalyticsClient { get; set; }
+        #endregion
+
+        #region Overrides
+        public override void BackgroundLoading()
+        {
+            // A new analytics client is built from the connection string on every load, so a
+            // changed connection string takes effect on the next refresh.
+            var analyticsClient = CloudStorageAccount.Parse((Parent as StorageViewModel).StorageAccount.StorageConnectionString).CreateCloudAnalyticsClient();
+            AnalyticsClient = analyticsClient;
+            var table = analyticsClient.GetCapacityTable();
+            Table = table;
+            var res = table.ExecuteQuery(new TableQuery<CapacityEntity>());
+        }
+
+        public override void UIRefresh()
+        {
+            // Copies lstItems into the bound Items; nothing shown here fills lstItems, so the list
+            // shows what was added elsewhere.
+            lstItems.ForEach(i => Items.Add(i));
+        }
+        #endregion
+    }
+}

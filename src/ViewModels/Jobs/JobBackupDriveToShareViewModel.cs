@@ -1,0 +1,79 @@
+using AzureStorageManager.ViewModels.Blobs;
+using AzureStorageManager.ViewModels.Files;
+using Microsoft.WindowsAzure.Storage.Blob;
+using Microsoft.WindowsAzure.Storage.File;
+using System;
+using System.IO;
+
+namespace AzureStorageManager.ViewModels.Jobs
+{
+    /// <summary>
+    /// Recursively uploads a local folder tree into a share, one file at a time.
+    /// </summary>
+    class JobBackupDriveToShareViewModel : JobViewModel
+    {
+        public JobBackupDriveToShareViewModel()
+        {
+            // Both flags default to true and ThreadCount to 5, but the upload below reads none of
+            // them.
+            IgnoreAccessDenied = IgnoreHidden = true;
+            ThreadCount = 5;
+        }
+
+        public bool IgnoreHidden { get; set; }
+        public bool IgnoreAccessDenied { get; set; }
+        public string Drive { get; set; }
+        public int ThreadCount { get; set; }
+
+        public override string Name
+        {
+            get
+            {
+                return String.Format("Backup Drive '{0}' to Azure File Share", this.Drive);
+            }
+        }
+
+        public ShareViewModel Share { get; set; }
+
+        protected override void RunJob()
+        {
+            var dir = Share.Directory;
+            UploadFolder(this.Drive, dir, Share);
+        }
+
+        private void UploadFolder(string localFolder, CloudFileDirectory cloudDirectory, FileDirectoryViewModel vmDirectory)
+        {
+            // For a drive root such as "C:\" GetFileName returns an empty string, which becomes
+            // the directory name requested.
+            var name = Path.GetFileName(localFolder);
+            var newCloudDirectory = cloudDirectory.GetDirectoryReference(name);
+            // Creating the directory first lets files and subfolders be placed in it; an existing
+            // directory is reused.
+            newCloudDirectory.CreateIfNotExists();
+
+            var newVMDirectory = new FileDirectoryViewModel(vmDirectory, newCloudDirectory);
+
+            var localFiles = Directory.GetFiles(localFolder);
+            if (localFiles != null && localFiles.Length > 0)
+            {
+                foreach (var localFile in localFiles)
+                {
+                    var name2 = Path.GetFileName(localFile);
+
+                    var newCloudFile = newCloudDirectory.GetFileReference(name2);
+                    // Uploads overwrite any file of the same name in the share.
+                    newCloudFile.UploadFromFile(localFile);
+                    var vmFile = new ShareFileViewModel(newCloudFile);
+                }
+            }
+
+            // Recursion goes depth first after the files of this folder; an access error from
+            // GetFiles or GetDirectories stops the whole job.
+            var localFolders = Directory.GetDirectories(localFolder);
+            foreach (var localFolder2 in localFolders)
+            {
+                UploadFolder(localFolder2, newCloudDirectory, newVMDirectory);
+            }
+        }
+    }
+}

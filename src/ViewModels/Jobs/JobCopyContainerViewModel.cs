@@ -1,0 +1,100 @@
+namespace AzureStorageManager.ViewModels.Jobs
+{
+    using AzureStorageManager.ViewModels.Blobs;
+    using Microsoft.WindowsAzure.Storage.Blob;
+    using System;
+
+    /// <summary>
+    /// Copies every blob in one container into another with the same blob names.
+    /// </summary>
+    internal class JobCopyContainerViewModel : MultiplyThreadJobViewModel<BlobCopyModel2>
+    {
+        public override string Name
+        {
+            get
+            {
+                return string.Format(Resources.JobMessages.JobNameCopyContainer,
+                                     Source.Name,
+                                     Destination.Name);
+            }
+        }
+
+        public ContainerViewModel Source { get; set; }
+
+        public ContainerViewModel Destination { get; set; }
+
+        protected override void EnumlateItems()
+        {
+            // When both containers share a parent, the source URI is used without a link
+            // signature; otherwise a read-only link is attached.
+            var isRootCopy = this.Source.Parent == this.Destination.Parent;
+
+            var sourceContainer = Source.Container;
+            BlobContinuationToken token = null;
+            do
+            {
+                // BlobListingDetails.All also lists snapshots and uncommitted blobs, and all of
+                // them are queued for copying.
+                var resultSegment = sourceContainer.ListBlobsSegmented(null, true, BlobListingDetails.All, Constants.GlobalConstants.MaxBlobsPerFetch, token, null, null);
+                // A new policy is built for each segment, each expiring one day after that segment
+                // was listed.
+                var blobSab = new SharedAccessBlobPolicy
+                                  {
+                                      Permissions = SharedAccessBlobPermissions.Read,
+                                      SharedAccessExpiryTime = DateTime.UtcNow.AddDays(1)
+                                          };
+
+                foreach (var b in resultSegment.Results)
+                {
+                    var blob = b as ICloudBlob;
+                    BlobCopyModel2 copyModel = null;
+                    if (isRootCopy)
+                    {
+                        copyModel = new BlobCopyModel2 { BlobName = blob.Name,  SourceBlobUri = blob.Uri, Type = blob.BlobType };
+                    }
+                    else
+                    {
+                        copyModel = new BlobCopyModel2 { BlobName = blob.Name, SourceBlobUri = blob.GetUriWithSAS(blobSab), Type = blob.BlobType };
+                    }
+
+                    this.EnqueueItem(copyModel);
+                }
+
+                token = resultSegment.ContinuationToken;
+            } 
+            while (token != null);
+        }
+
+        protected override void ProcessItem(BlobCopyModel2 item)
+        {
+            var destContainer = this.Destination.Container;
+
+            switch (item.Type)
+            {
+                case BlobType.BlockBlob:
+                    var destBlockBlob = destContainer.GetBlockBlobReference(item.BlobName);
+                    destBlockBlob.StartCopy(item.SourceBlobUri);
+                    break;
+                case BlobType.PageBlob:
+                    var destPageBlob = destContainer.GetPageBlobReference(item.BlobName);
+                    destPageBlob.StartCopy(item.SourceBlobUri);
+                    break;
+                case BlobType.AppendBlob:
+                    var destAppendBlob = destContainer.GetAppendBlobReference(item.BlobName);
+                    destAppendBlob.StartCopy(item.SourceBlobUri);
+                    break;
+                default:
+                    return;
+            }
+        }
+    }
+
+    internal class BlobCopyModel2
+    {
+        public System.Uri SourceBlobUri { get; set; }
+
+        public string BlobName { get; set; }
+
+        public BlobType Type { get; set; }
+    }
+}
