@@ -1,12 +1,45 @@
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Blob;
+using Microsoft.WindowsAzure.Storage.File;
 using System;
 using System.Threading.Tasks;
 
-namespace AzureStorageManager.Common
+namespace AzureStorageManager
 {
     public static class BlobExtensions
     {
+        /// <summary>
+        /// The blob's name below its virtual directory: "a/b/x.txt" gives "x.txt".
+        /// </summary>
+        public static string GetActualName(this ICloudBlob blob)
+        {
+            return blob.Name.Substring(blob.Parent.Prefix.Length);
+        }
+
+        /// <summary>
+        /// The directory's own name: prefix "a/b/" under parent "a/" gives "b".
+        /// </summary>
+        public static string GetBlobDirectoryName(this CloudBlobDirectory directory)
+        {
+            return directory.Prefix.Substring(directory.Parent.Prefix.Length).TrimEnd('/');
+        }
+
+        /// <summary>
+        /// The blob's escaped URI with an ad hoc shared access signature appended.
+        /// </summary>
+        public static Uri GetUriWithSAS(this ICloudBlob blob, SharedAccessBlobPolicy policy)
+        {
+            return new Uri(blob.Uri.AbsoluteUri + blob.GetSharedAccessSignature(policy));
+        }
+
+        /// <summary>
+        /// The file's escaped URI with an ad hoc shared access signature appended.
+        /// </summary>
+        public static Uri GetUriWithSAS(this CloudFile file, SharedAccessFilePolicy policy)
+        {
+            return new Uri(file.Uri.AbsoluteUri + file.GetSharedAccessSignature(policy));
+        }
+
         /// <summary>
         /// Estimated billable size is 124 bytes of overhead, plus two bytes per name character,
         /// plus metadata and stored page ranges. A 10-character name with no metadata gives 144

@@ -1,4 +1,3 @@
-using AzureStorageManager.StorageWrapper;
 
 namespace AzureStorageManager.ViewModels
 {

@@ -11,7 +11,7 @@ namespace AzureStorageManager.ViewModels
     /// </summary>
     internal class BlockBlobViewModel : CloudFileViewModel
     {
-        protected BlockBlobViewModel()
+        public BlockBlobViewModel()
         {
             Type = BlobType.BlockBlob;
         }

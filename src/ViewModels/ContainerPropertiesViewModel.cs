@@ -86,17 +86,7 @@ namespace AzureStorageManager.ViewModels
         /// </summary>
         public override async Task UpdateMetadata()
         {
-            Dictionary<string, string> metadata = new Dictionary<string, string>();
-
-            foreach (var mvm in this.Metadata)
-            {
-                if (string.IsNullOrWhiteSpace(mvm.Key) || string.IsNullOrWhiteSpace(mvm.Value))
-                    continue;
-
-                var key = mvm.Key.Trim();
-                if (!metadata.ContainsKey(key))
-                    metadata.Add(key, mvm.Value);
-            }
+            var metadata = GetEditedMetadata();
 
             var job = new JobUpdateContainerMetadataViewModel()
             {

@@ -113,7 +113,7 @@ namespace AzureStorageManager.ViewModels
                 // that share's own GroupPolicies instance; it does not copy it.
                 if (this.collectionGroupPolicies == null)
                 {
-                    var parent = File.Parent;
+                    TreeItemViewModel parent = File.Parent;
                     while (!(parent is ShareViewModel))
                     {
                         parent = parent.Parent;
@@ -292,17 +292,7 @@ namespace AzureStorageManager.ViewModels
         /// </summary>
         public override async Task UpdateMetadata()
         {
-            Dictionary<string, string> metadata = new Dictionary<string, string>();
-
-            foreach (var mvm in this.Metadata)
-            {
-                if (string.IsNullOrWhiteSpace(mvm.Key) || string.IsNullOrWhiteSpace(mvm.Value))
-                    continue;
-
-                var key = mvm.Key.Trim();
-                if (!metadata.ContainsKey(key))
-                    metadata.Add(key, mvm.Value);
-            }
+            var metadata = GetEditedMetadata();
 
             var job = new JobUpdateFileMetadataViewModel()
             {

@@ -331,6 +331,27 @@ namespace AzureStorageManager.ViewModels
             await RefreshAsync();
         }
 
+        public void NextPage()
+        {
+            CurrentPageIndex++;
+
+            Refresh();
+        }
+
+        public void PreviousPage()
+        {
+            CurrentPageIndex--;
+
+            Refresh();
+        }
+
+        public void FirstPage()
+        {
+            CurrentPageIndex = 1;
+
+            Refresh();
+        }
+
         /// <summary>
         /// Get current page. If it doesn't exist, create a new page
         /// </summary>

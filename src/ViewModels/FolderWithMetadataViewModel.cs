@@ -1,4 +1,3 @@
-using AzureStorageManager.StorageWrapper;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 

@@ -15,6 +15,27 @@ namespace AzureStorageManager.ViewModels
         public abstract Task UpdateMetadata();
 
         /// <summary>
+        /// The edited rows as the metadata to write: rows with a blank key or a blank value are
+        /// skipped, keys are trimmed and the first of two equal keys wins.
+        /// </summary>
+        protected Dictionary<string, string> GetEditedMetadata()
+        {
+            Dictionary<string, string> metadata = new Dictionary<string, string>();
+
+            foreach (var mvm in this.Metadata)
+            {
+                if (string.IsNullOrWhiteSpace(mvm.Key) || string.IsNullOrWhiteSpace(mvm.Value))
+                    continue;
+
+                var key = mvm.Key.Trim();
+                if (!metadata.ContainsKey(key))
+                    metadata.Add(key, mvm.Value);
+            }
+
+            return metadata;
+        }
+
+        /// <summary>
         /// The bound collections are left untouched until UIRefresh.
         /// </summary>
         protected List<PropertyViewModel> lstProperties = new List<PropertyViewModel>();

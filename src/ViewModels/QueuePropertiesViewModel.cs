@@ -17,6 +17,17 @@ namespace AzureStorageManager.ViewModels
     class QueuePropertiesViewModel : PropertiesViewModel
     {
         private QueueViewModel queue;
+
+        public override async Task UpdateMetadata()
+        {
+            var job = new Jobs.Metadata.JobUpdateQueueMetadataViewModel()
+            {
+                Queue = this.queue,
+                Metadata = GetEditedMetadata()
+            };
+
+            await ViewModelLocator.Main.AddJobAndRunAsync(job);
+        }
         private SharedAccessQueuePermissions _permissions;
         public SharedAccessQueuePermissions Permissions
         {

@@ -98,6 +98,19 @@ namespace AzureStorageManager.ViewModels
         protected override IDictionary<string, string> AzureMetadata => Queue.Metadata;
         #endregion
         #endregion
+        /// <summary>
+        /// Replaces all queue metadata with dicMetadata and writes it in one SetMetadata call.
+        /// </summary>
+        public void UpdateMetadata(Dictionary<string, string> dicMetadata)
+        {
+            Queue.Metadata.Clear();
+            foreach (var item in dicMetadata)
+            {
+                Queue.Metadata.Add(item.Key, item.Value);
+            }
+            Queue.SetMetadata();
+        }
+
         public string GetUriWithSASToken(SharedAccessQueuePolicy saqp, string groupPolicy, SharedAccessProtocol? protocol, IPAddressOrRange ip)
         {
             var sasToken = Queue.GetSharedAccessSignature(saqp, groupPolicy, protocol, ip);

@@ -4,7 +4,6 @@ using Microsoft.WindowsAzure.Storage.File;
 using Microsoft.WindowsAzure.Storage.File.Protocol;
 using Microsoft.WindowsAzure.Storage.Shared.Protocol;
 using AzureStorageManager.ViewModels.Jobs.Permissions;
-using AzureStorageManager.ViewModels.Jobs.StorageAccounts;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,6 +20,17 @@ namespace AzureStorageManager.ViewModels
     class SharePropertiesViewModel : PropertiesViewModel
     {
         private ShareViewModel Share;
+
+        public override async Task UpdateMetadata()
+        {
+            var job = new Jobs.Metadata.JobUpdateShareMetadataViewModel()
+            {
+                Share = this.Share,
+                Metadata = GetEditedMetadata()
+            };
+
+            await ViewModelLocator.Main.AddJobAndRunAsync(job);
+        }
 
         private string netUseCommands;
         public string NetUseCommands

@@ -9,6 +9,17 @@ namespace AzureStorageManager.ViewModels
     {
         ShareViewModel Share;
 
+        public override async System.Threading.Tasks.Task UpdateMetadata()
+        {
+            var job = new Jobs.Metadata.JobUpdateShareMetadataViewModel()
+            {
+                Share = this.Share,
+                Metadata = GetEditedMetadata()
+            };
+
+            await ViewModelLocator.Main.AddJobAndRunAsync(job);
+        }
+
         string netUseCommands;
         public string NetUseCommands
         {

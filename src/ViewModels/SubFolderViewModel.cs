@@ -59,10 +59,9 @@ namespace AzureStorageManager.ViewModels
                     var subDir = item as CloudBlobDirectory;
                     // Name is the prefix with the parent prefix and trailing slash removed. Parent
                     // "a/" and prefix "a/b/" give "b".
-                    string parentPrefix = subDir.Parent.Prefix;
                     lstSubFolders.Add(new SubFolderViewModel()
                     {
-                        Name = subDir.Prefix.Replace(parentPrefix, string.Empty).TrimEnd('/'),
+                        Name = subDir.GetBlobDirectoryName(),
                         Directory = subDir
                     }); 
                 }
@@ -91,7 +90,7 @@ namespace AzureStorageManager.ViewModels
                 {
                     var localFile = toUpload as LocalFileViewModel;
                     var file = Directory.GetBlockBlobReference(localFile.Name);
-                    file.UploadFromFile(localFile.FilePath, System.IO.FileMode.Open);
+                    file.UploadFromFile(localFile.FilePath);
                 }
             }
         }

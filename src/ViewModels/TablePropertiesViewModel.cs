@@ -16,6 +16,14 @@ namespace AzureStorageManager.ViewModels
     internal class TablePropertiesViewModel : PropertiesViewModel
     {
         /// <summary>
+        /// Tables have no metadata, so callers must not invoke this.
+        /// </summary>
+        public override Task UpdateMetadata()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
         /// -1 is the value before any count or size has been assigned.
         /// </summary>
         private long _entitiesCount = -1;

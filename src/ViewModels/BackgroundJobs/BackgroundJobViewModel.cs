@@ -2,7 +2,6 @@ using Microsoft.WindowsAzure.Storage;
 using System;
 using System.Threading.Tasks;
 using AzureStorageManager.Enums;
-using MVM = AzureStorageManager.ViewModels.Messaging;
 
 namespace AzureStorageManager.ViewModels.BackgroundJobs
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SDKBlob = Microsoft.WindowsAzure.Storage.Blob;
 using SDS = Microsoft.WindowsAzure.Storage;
-using MVM = AzureStorageManager.ViewModels.Messaging;
 
 namespace AzureStorageManager.ViewModels.Blobs
 {

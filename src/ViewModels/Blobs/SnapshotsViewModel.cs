@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using Microsoft.WindowsAzure.Storage.Blob;
 using SDKBlob = Microsoft.WindowsAzure.Storage.Blob;
-using MVM = AzureStorageManager.ViewModels.Messaging;
 
 namespace AzureStorageManager.ViewModels.Blobs
 {

@@ -42,7 +42,7 @@ namespace AzureStorageManager.ViewModels.Jobs
             {
                 ForceDeleteDirectory(Directory);
                 var dir = Directory.Parent as FileDirectoryViewModel;
-                DispatcherHelper.UIDispatcher.InvokeAsync(() => dir.Directories.Remove(Directory));
+                DispatcherHelper.UIDispatcher.InvokeAsync(() => { dir.Directories.Remove(Directory); });
             }
             else
                 DeleteDirectory();
@@ -54,7 +54,7 @@ namespace AzureStorageManager.ViewModels.Jobs
             // is still removed.
             this.Directory.Directory.DeleteIfExists();
             var dir = Directory.Parent as FileDirectoryViewModel;
-            DispatcherHelper.UIDispatcher.InvokeAsync(() => dir.Directories.Remove(Directory));
+            DispatcherHelper.UIDispatcher.InvokeAsync(() => { dir.Directories.Remove(Directory); });
         }
 
         private void ForceDeleteDirectory(FileDirectoryViewModel vmDir)

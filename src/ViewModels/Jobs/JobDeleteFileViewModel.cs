@@ -21,7 +21,7 @@ namespace AzureStorageManager.ViewModels.Jobs
 			// context.
 			File.File.DeleteIfExists(null, null, null);
 			var vmDirectory = this.File.Parent;
-			DispatcherHelper.UIDispatcher.InvokeAsync(() => vmDirectory.Files.Remove(File));
+			DispatcherHelper.UIDispatcher.InvokeAsync(() => { vmDirectory.Files.Remove(File); });
         }
 	}
 }

@@ -27,11 +27,11 @@ namespace AzureStorageManager.ViewModels.Jobs
 
             Queue.Queue.DeleteMessage(QueueMessage.Id, QueueMessage.PopReceipt);
 
-            DispatcherHelper.UIDispatcher.InvokeAsync<bool>(() =>
+            DispatcherHelper.UIDispatcher.InvokeAsync(() =>
             {
                 // The message list is changed on the UI thread. The result of the removal is
                 // ignored.
-                return Queue.Messages.Remove(QueueMessage);
+                Queue.Messages.Remove(QueueMessage);
             });
         }
     }

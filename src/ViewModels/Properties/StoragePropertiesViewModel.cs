@@ -1,4 +1,3 @@
-using AzureStorageManager.ViewModels.Account;
 using Microsoft.WindowsAzure.Storage;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using MVM = AzureStorageManager.ViewModels.Messaging;
 using SDKBlob = Microsoft.WindowsAzure.Storage.Blob;
 using SDS = Microsoft.WindowsAzure.Storage;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using SDK = Microsoft.WindowsAzure.Storage;
-using MVM = AzureStorageManager.ViewModels.Messaging;
 using SDKBlob = Microsoft.WindowsAzure.Storage.Blob;
 
 namespace AzureStorageManager.ViewModels.Jobs.Snapshots

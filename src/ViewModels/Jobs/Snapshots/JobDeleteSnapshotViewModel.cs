@@ -1,6 +1,5 @@
 using SDKBlob = Microsoft.WindowsAzure.Storage.Blob;
 using SDS = Microsoft.WindowsAzure.Storage;
-using MVM = AzureStorageManager.ViewModels.Messaging;
 using AzureStorageManager.ViewModels.Blobs;
 namespace AzureStorageManager.ViewModels.Jobs.Snapshots
 {

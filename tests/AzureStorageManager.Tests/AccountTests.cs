@@ -1,0 +1,89 @@
+using System.IO;
+using System.Linq;
+using AzureStorageManager.ViewModels;
+using Microsoft.WindowsAzure.Storage;
+using Microsoft.WindowsAzure.Storage.Auth;
+using Microsoft.WindowsAzure.Storage.Blob;
+using Xunit;
+
+namespace AzureStorageManager.Tests
+{
+    [Collection("UI")]
+    public class AccountTests
+    {
+        private readonly UiThread ui;
+
+        public AccountTests(UiThread ui)
+        {
+            this.ui = ui;
+        }
+
+        [Fact]
+        public void SavedAccountListLoadsBackAndOtherFilesAreRefused()
+        {
+            var saved = new MainViewModel();
+            saved.Folders.Add(new StorageViewModel { StorageAccount = new StorageAccountViewModel { StorageName = "one", StorageKey = "a2V5", Https = true } });
+            saved.Folders.Add(new StorageViewModel { StorageAccount = new StorageAccountViewModel { StorageName = "two", StorageKey = "b3RoZXI=", IsAzureChina = true } });
+            var file = Path.GetTempFileName();
+            saved.SaveAsXml(file);
+
+            var loaded = new MainViewModel();
+            Assert.True(loaded.LoadFromXml(file));
+            var accounts = loaded.Folders.Cast<StorageViewModel>().Select(s => s.StorageAccount).ToList();
+            Assert.Equal(new[] { "one", "two" }, accounts.Select(a => a.StorageName));
+            Assert.Equal(new[] { "a2V5", "b3RoZXI=" }, accounts.Select(a => a.StorageKey));
+            Assert.True(accounts[0].Https && !accounts[0].IsAzureChina);
+            Assert.True(accounts[1].IsAzureChina && !accounts[1].Https);
+
+            File.WriteAllText(file, "<html><body>not an account list</body></html>");
+            Assert.False(new MainViewModel().LoadFromXml(file));
+            Assert.False(new MainViewModel().LoadFromXml(file + ".missing"));
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void VerifyConnectionAcceptsTheEmulatorAndRejectsAWrongKey()
+        {
+            var good = new StorageAccountViewModel { StorageName = Storage.AccountName, StorageConnectionString = Storage.ConnectionString() };
+            Assert.True(good.VerifyConnectionAsync().Result);
+            Assert.Equal(string.Empty, good.VerifyMessage);
+
+            var bad = new StorageAccountViewModel { StorageName = Storage.AccountName, StorageConnectionString = Storage.ConnectionString("d3Jvbmcga2V5IHdyb25nIGtleQ==") };
+            Assert.False(bad.VerifyConnectionAsync().Result);
+            Assert.False(string.IsNullOrEmpty(bad.VerifyMessage));
+        }
+
+        [Fact]
+        public void AccountNodesListContainersQueuesAndTables()
+        {
+            var container = Storage.NewName("browse");
+            Storage.Account.CreateCloudBlobClient().GetContainerReference(container).Create();
+            Storage.Account.CreateCloudQueueClient().GetQueueReference(container).Create();
+            Storage.Account.CreateCloudTableClient().GetTableReference(container).Create();
+
+            var storage = Storage.AddAccount();
+            foreach (var type in storage.StorageTypes.Where(t => !(t is FilesViewModel)))
+            {
+                ui.Load(type);
+                Assert.Contains(type.Folders, f => f.Name == container);
+                Assert.Equal(type.Folders.Count, type.FolderCount);
+            }
+        }
+
+        [Fact]
+        public void AccountSasListsContainers()
+        {
+            var storage = Storage.AddAccount();
+            var properties = storage.Properties;
+            properties.GenerateUriWithSAS();
+
+            Assert.StartsWith("?", properties.UriWithSASToken);
+            var client = new CloudBlobClient(Storage.Account.BlobEndpoint, new StorageCredentials(properties.UriWithSASToken));
+            Assert.NotNull(client.ListContainersSegmented(null).Results);
+
+            var readOnly = new CloudBlobClient(Storage.Account.BlobEndpoint, new StorageCredentials(properties.UriWithSASToken));
+            var error = Assert.Throws<StorageException>(() => readOnly.GetContainerReference(Storage.NewName("sas")).Create());
+            Assert.Equal(403, error.RequestInformation.HttpStatusCode);
+        }
+    }
+}
