@@ -632,6 +632,33 @@ namespace AzureStorageManager
 			}
 		}
 
+		/// <summary>
+		/// Paging through a container's blobs is blocked while a page loads, as in FilesControl.
+		/// </summary>
+		private async void BlobPaging_OnFirstClick(object sender, RoutedEventArgs e)
+		{
+			var paging = (Controls.PagingControl)sender;
+			paging.CanChangePage = false;
+			await ((FolderViewModel)paging.DataContext).FirstPageAsync();
+			paging.CanChangePage = true;
+		}
+
+		private async void BlobPaging_OnPreviousClick(object sender, RoutedEventArgs e)
+		{
+			var paging = (Controls.PagingControl)sender;
+			paging.CanChangePage = false;
+			await ((FolderViewModel)paging.DataContext).PreviousPageAsync();
+			paging.CanChangePage = true;
+		}
+
+		private async void BlobPaging_OnNextClick(object sender, RoutedEventArgs e)
+		{
+			var paging = (Controls.PagingControl)sender;
+			paging.CanChangePage = false;
+			await ((FolderViewModel)paging.DataContext).NextPageAsync();
+			paging.CanChangePage = true;
+		}
+
 		private void OnItemMouseDoubleClick(object sender, MouseButtonEventArgs e)
 		{
 			var item = sender as TreeViewItem;

@@ -36,6 +36,7 @@ namespace AzureStorageManager.UIControls
                 var job = new JobNewQueueMessageViewModel
                 {
                     Message = dlg.Text,
+                    Bytes = dlg.Bytes,
                     Queue = Queue
                 };
 
@@ -46,7 +47,13 @@ namespace AzureStorageManager.UIControls
 
         private void btnDeleteQueueMessage_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            if (Queue == null || Queue.SelectedMessage == null) { return; }
 
+            ViewModelLocator.Main.AddJobAndRun(new ViewModels.Jobs.JobDeleteQueueMessageViewModel
+            {
+                QueueMessage = Queue.SelectedMessage,
+                Queue = Queue
+            });
         }
     }
 }

@@ -1,0 +1,35 @@
+using System.Windows;
+using AzureStorageManager.ViewModels;
+using AzureStorageManager.ViewModels.BackgroundJobs;
+
+namespace AzureStorageManager.Views
+{
+    /// <summary>
+    /// Entity count, partition count and size, access policies and shared access links of a
+    /// table.
+    /// </summary>
+    public partial class TablePropertiesWindow : Window
+    {
+        public TablePropertiesWindow()
+        {
+            InitializeComponent();
+        }
+
+        private TablePropertiesViewModel Properties => (TablePropertiesViewModel)DataContext;
+
+        private void btnCalcEntitiesCount_Click(object sender, RoutedEventArgs e)
+        {
+            new JobCalcTableEntitiesCountViewModel { TableProperies = Properties }.QueueJob();
+        }
+
+        private void btnCalcTableSize_Click(object sender, RoutedEventArgs e)
+        {
+            new JobCalcTableSizeViewModel { TableProperies = Properties }.QueueJob();
+        }
+
+        private void btnGenerate_Click(object sender, RoutedEventArgs e)
+        {
+            Properties.GenerateUrlWithSASToken();
+        }
+    }
+}
