@@ -68,10 +68,9 @@ namespace AzureStorageManager.ViewModels
             this.CanCopy = (vmItem is ContainerViewModel) || (vmItem is DirectoryViewModel) || (vmItem is FileDirectoryViewModel);
 
             selectedItem = vmItem;
-            // CanCopy must be set first because it is read here. Paste is offered only when
-            // something was copied, the target is not that same item, and the target is itself a
-            // copyable kind.
-            this.CanPaste = this.copiedItem != null && !this.copiedItem.Equals(this.selectedItem) && this.CanCopy;
+            // Paste is offered only when something was copied, the target is not that same item,
+            // and DoPaste has a copy job for the pair.
+            this.CanPaste = this.copiedItem != null && !this.copiedItem.Equals(this.selectedItem) && CreatePasteJob() != null;
         }
 
         public void UpdateClipboardOnItemSelectionChanged(ItemViewModel vmItem)
@@ -98,6 +97,19 @@ namespace AzureStorageManager.ViewModels
         /// into a container.
         /// </summary>
         public void DoPaste()
+        {
+            var vmJob = CreatePasteJob();
+            if (vmJob != null)
+            {
+                ViewModelLocator.Main.AddJobAndRun(vmJob);
+            }
+        }
+
+        /// <summary>
+        /// The copy job for the copied item and the selected one, or null for a pairing that is
+        /// not pasted.
+        /// </summary>
+        private JobViewModel CreatePasteJob()
         {
             JobViewModel vmJob = null;
             
@@ -159,10 +171,7 @@ namespace AzureStorageManager.ViewModels
                 }
             }
 
-            if (vmJob != null)
-            {
-                ViewModelLocator.Main.AddJobAndRun(vmJob);
-            }
+            return vmJob;
         }
     }
 }

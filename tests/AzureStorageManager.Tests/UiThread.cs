@@ -92,6 +92,17 @@ namespace AzureStorageManager.Tests
             Flush();
         }
 
+        /// <summary>
+        /// Adds the job to the job list and runs it, as the windows do, then waits for the
+        /// changes it posts to the view models.
+        /// </summary>
+        internal JobViewModel Run(JobViewModel job)
+        {
+            ViewModelLocator.Main.AddJobAndRunAsync(job).Wait();
+            Flush();
+            return job;
+        }
+
         public void WaitFor(Func<bool> condition)
         {
             var deadline = DateTime.UtcNow.AddSeconds(60);

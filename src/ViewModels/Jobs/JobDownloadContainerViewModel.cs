@@ -64,6 +64,12 @@ namespace AzureStorageManager.ViewModels.Jobs
                     var filePath = Path.Combine(localPath, GetActualName(blob.Name));
                     blob.DownloadToFile(filePath, FileMode.Create);
                 }
+                else if (blobItem is CloudAppendBlob)
+                {
+                    var blob = (blobItem as CloudAppendBlob);
+                    var filePath = Path.Combine(localPath, GetActualName(blob.Name));
+                    blob.DownloadToFile(filePath, FileMode.Create);
+                }
                 else if (blobItem is CloudBlobDirectory)
                 {
                     var virtDir = (blobItem as CloudBlobDirectory);
