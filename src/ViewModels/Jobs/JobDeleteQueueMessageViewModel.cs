@@ -19,13 +19,16 @@ namespace AzureStorageManager.ViewModels.Jobs
 
         protected override void RunJob()
         {
-            // The visibility is updated first, which also refreshes the pop receipt that the
-            // delete below uses.
-            Queue.Queue.UpdateMessage(QueueMessage.QueueMessage,
-                    TimeSpan.FromMinutes(7),
-                    Microsoft.WindowsAzure.Storage.Queue.MessageUpdateFields.Visibility);
-
-            Queue.Queue.DeleteMessage(QueueMessage.Id, QueueMessage.PopReceipt);
+            // The shown messages are peeked and carry no pop receipt, so the visible messages are
+            // received: the selected one is deleted with its receipt, the others are made
+            // visible again at once.
+            foreach (var message in Queue.Queue.GetMessages(Microsoft.WindowsAzure.Storage.Queue.CloudQueueMessage.MaxNumberOfMessagesToPeek, TimeSpan.FromMinutes(1)))
+            {
+                if (message.Id == QueueMessage.Id)
+                    Queue.Queue.DeleteMessage(message);
+                else
+                    Queue.Queue.UpdateMessage(message, TimeSpan.Zero, Microsoft.WindowsAzure.Storage.Queue.MessageUpdateFields.Visibility);
+            }
 
             DispatcherHelper.UIDispatcher.InvokeAsync(() =>
             {
