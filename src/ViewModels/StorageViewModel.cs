@@ -76,8 +76,7 @@ namespace AzureStorageManager.ViewModels
 
         public ObservableCollection<FolderViewModel> GetTables()
         {
-            // Searches Folders, while the constructor fills StorageTypes; when no match is found
-            // this returns null and Refresh throws.
+            // The tables node stands in StorageTypes, where the constructor puts it.
             FolderViewModel vmTables = GetFolderByType(typeof(TablesViewModel));
 
             vmTables.Refresh();
@@ -98,7 +97,7 @@ namespace AzureStorageManager.ViewModels
 
         private FolderViewModel GetFolderByType(System.Type type)
         {
-            foreach (FolderViewModel f in Folders)
+            foreach (FolderViewModel f in StorageTypes)
             {
                 if (type.IsInstanceOfType(f))
                     return f;

@@ -1,4 +1,5 @@
 using AzureStorageManager.Resources;
+using System.Linq;
 using Microsoft.WindowsAzure.Storage.Table;
 
 namespace AzureStorageManager.ViewModels.Jobs
@@ -48,19 +49,26 @@ namespace AzureStorageManager.ViewModels.Jobs
                 // segment.
                 token = entitiesQueryResult.ContinuationToken;
 
-                var batchOperation = new TableBatchOperation();
-                foreach (var entity in entitiesQueryResult)
+                // A batch takes one partition key and at most 100 operations, so each segment
+                // goes out per partition, 100 entities at a time. Insert fails on keys that
+                // already exist.
+                foreach (var partition in entitiesQueryResult.GroupBy(entity => entity.PartitionKey))
                 {
-                    // Insert fails on keys that already exist. A batch also needs one partition
-                    // key and at most 100 operations, so segments of mixed partitions or larger
-                    // size will fail.
-                    batchOperation.Insert(entity);
-                    itemsCopied++;
+                    var batchOperation = new TableBatchOperation();
+                    foreach (var entity in partition)
+                    {
+                        batchOperation.Insert(entity);
+                        itemsCopied++;
+                        if (batchOperation.Count == 100)
+                        {
+                            destTable.ExecuteBatch(batchOperation);
+                            batchOperation = new TableBatchOperation();
+                        }
+                    }
+                    if (batchOperation.Count > 0)
+                        destTable.ExecuteBatch(batchOperation);
                 }
-
-                destTable.ExecuteBatch(batchOperation);
-
-                // Raises progress once per segment, counting only after the batch succeeds.
+                // Raises progress once per segment, counting only after its batches succeed.
                 EntitiesCopied += itemsCopied;
 
             } while (token != null);
