@@ -314,13 +314,7 @@ namespace AzureStorageManager.ViewModels
                 {
                     StorageAccountViewModel vm = (f as StorageViewModel).StorageAccount;
 
-                    model.StorageAccounts.Add(new StorageAccount()
-                    {
-                        Https = vm.Https,
-                        IsAzureChina = vm.IsAzureChina,
-                        StorageKey = vm.StorageKey,
-                        StorageName = vm.StorageName
-                    });
+                    model.StorageAccounts.Add(Common.ModelTranslator.GetStorageAccount(vm));
                 }
             }
 
@@ -356,13 +350,7 @@ namespace AzureStorageManager.ViewModels
                         {
                             collectionFolders.Add(new StorageViewModel()
                             {
-                                StorageAccount = new StorageAccountViewModel()
-                                {
-                                    Https = sa.Https,
-                                    IsAzureChina = sa.IsAzureChina,
-                                    StorageKey = sa.StorageKey,
-                                    StorageName = sa.StorageName
-                                }
+                                StorageAccount = Common.ViewModelTranslator.GetStorageAccount(sa)
                             });
                         });
                     }
