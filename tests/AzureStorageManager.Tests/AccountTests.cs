@@ -81,9 +81,33 @@ namespace AzureStorageManager.Tests
             var client = new CloudBlobClient(Storage.Account.BlobEndpoint, new StorageCredentials(properties.UriWithSASToken));
             Assert.NotNull(client.ListContainersSegmented(null).Results);
 
-            var readOnly = new CloudBlobClient(Storage.Account.BlobEndpoint, new StorageCredentials(properties.UriWithSASToken));
-            var error = Assert.Throws<StorageException>(() => readOnly.GetContainerReference(Storage.NewName("sas")).Create());
+            // The default token lists only: creating a container is refused.
+            var error = Assert.Throws<StorageException>(() => client.GetContainerReference(Storage.NewName("sas")).Create());
             Assert.Equal(403, error.RequestInformation.HttpStatusCode);
+        }
+
+        [Fact]
+        public void ToolbarFlagsFollowTheSelectedNode()
+        {
+            var main = new MainViewModel();
+            var storage = new StorageViewModel { StorageAccount = new StorageAccountViewModel { StorageName = "flags" } };
+            var flags = new System.Func<string>(() => string.Concat(
+                main.CanNew ? "N" : "-", main.CanDelete ? "D" : "-", main.CanRemove ? "R" : "-",
+                main.CanProperty ? "P" : "-", main.CanDownload ? "W" : "-", main.CanOpen ? "O" : "-"));
+
+            Assert.Equal("-----O", flags());
+            main.SelectedFolder = storage;
+            Assert.Equal("--RP--", flags());
+            main.SelectedFolder = storage.StorageTypes.OfType<BlobsViewModel>().Single();
+            Assert.Equal("N-----", flags());
+            main.SelectedFolder = new ContainerViewModel();
+            Assert.Equal("-D-PW-", flags());
+            main.SelectedFolder = new DirectoryViewModel();
+            Assert.Equal("-D--W-", flags());
+            main.SelectedFolder = new QueueViewModel();
+            Assert.Equal("-D-P--", flags());
+            main.SelectedFolder = new TableViewModel();
+            Assert.Equal("-D-P--", flags());
         }
     }
 }

@@ -159,12 +159,20 @@ namespace AzureStorageManager.Tests
             Assert.Equal("me", props.Metadata.Single(m => m.Key == "owner").Value);
             Assert.Equal(BlobContainerPublicAccessType.Off, props.AccessType);
 
-            ui.Invoke(() => props.AddMetadata());
-            props.Metadata.Last().Value = "blue";
+            // Rows with a blank key or value are left out, keys are trimmed and the first of two
+            // equal keys wins.
+            ui.Invoke(() =>
+            {
+                props.AddMetadata();
+                props.Metadata.Last().Value = "blue";
+                props.AddMetadata();
+                props.AddMetadata();
+                props.Metadata.Last().Key = " owner ";
+                props.Metadata.Last().Value = "later";
+            });
             props.UpdateMetadata().Wait();
             container.FetchAttributes();
-            Assert.Equal("me", container.Metadata["owner"]);
-            Assert.Equal("blue", container.Metadata["Key2"]);
+            Assert.Equal(new[] { "Key2=blue", "owner=me" }, container.Metadata.Select(m => m.Key + "=" + m.Value).OrderBy(m => m));
 
             props.AccessType = BlobContainerPublicAccessType.Container;
             props.UpdateAccessType().Wait();
