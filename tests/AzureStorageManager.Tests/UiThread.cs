@@ -71,7 +71,8 @@ namespace AzureStorageManager.Tests
         }
 
         /// <summary>
-        /// Waits until everything queued on the UI thread so far has run.
+        /// Waits until everything queued on the UI thread so far has run, and rethrows what any
+        /// of it threw.
         /// </summary>
         public void Flush()
         {
@@ -80,6 +81,8 @@ namespace AzureStorageManager.Tests
                 Dispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new Action(done.Set));
                 if (!done.Wait(30000)) throw new TimeoutException();
             }
+            if (Errors.TryDequeue(out var error))
+                throw new TargetInvocationException(error);
         }
 
         /// <summary>
