@@ -2,6 +2,7 @@ using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Blob;
 using Microsoft.WindowsAzure.Storage.File;
 using System;
+using System.IO;
 using System.Threading.Tasks;
 
 namespace AzureStorageManager
@@ -22,6 +23,19 @@ namespace AzureStorageManager
         public static string GetBlobDirectoryName(this CloudBlobDirectory directory)
         {
             return directory.Prefix.Substring(directory.Parent.Prefix.Length).TrimEnd('/');
+        }
+
+        /// <summary>
+        /// The full form of a local path made from a blob name under folder. A name with ".." or
+        /// "\" segments that would lead out of the folder is refused.
+        /// </summary>
+        public static string GetPathInFolder(string folder, string path)
+        {
+            var fullFolder = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar);
+            var fullPath = Path.GetFullPath(path);
+            if (fullPath != fullFolder && !fullPath.StartsWith(fullFolder + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                throw new InvalidOperationException(string.Format("'{0}' lies outside the folder '{1}'.", path, folder));
+            return fullPath;
         }
 
         /// <summary>

@@ -12,15 +12,15 @@ namespace AzureStorageManager.ViewModels
         }
 
         /// <summary>
-        /// Deletes the blob on the service first, then drops its entry from the container view.
-        /// Only container parents are handled.
+        /// Deletes the blob on the service first, then drops its entry from the view of the
+        /// container or virtual directory that holds it.
         /// </summary>
         protected override void RunJob()
         {
             Status = JobStatuses.NotStarted;
-            if(ParentFolder is ContainerViewModel)
+            if(ParentFolder is FolderViewModel)
             {
-                var vmContainer = ParentFolder as ContainerViewModel;
+                var vmContainer = ParentFolder as FolderViewModel;
                 
                 if(SourceItem is PageBlobViewModel)
                 {

@@ -31,7 +31,7 @@ namespace AzureStorageManager.ViewModels
                 var name = BlockBlob.Name.Replace('/', '_');
                 if (Directory.Exists(LocalFolder))
                 {
-                    var filePath = Path.Combine(LocalFolder, name);
+                    var filePath = BlobExtensions.GetPathInFolder(LocalFolder, Path.Combine(LocalFolder, name));
                     // CreateNew throws if that file already exists; a missing LocalFolder skips
                     // the download without error.
                     BlockBlob.BlockBlob.DownloadToFile(filePath, FileMode.CreateNew);
@@ -43,7 +43,7 @@ namespace AzureStorageManager.ViewModels
                 var name = PageBlob.Name.Replace('/', '_');
                 if (Directory.Exists(LocalFolder))
                 {
-                    var filePath = Path.Combine(LocalFolder, name);
+                    var filePath = BlobExtensions.GetPathInFolder(LocalFolder, Path.Combine(LocalFolder, name));
                     PageBlob.PageBlob.DownloadToFile(filePath, FileMode.CreateNew);
                 }
                 return;

@@ -65,10 +65,16 @@ namespace AzureStorageManager.ViewModels
 
         private void EnumlateProc()
         {
-            this.EnumlateItems();
-            // Set only after enumeration returns; if EnumlateItems throws, workers keep waiting
-            // forever.
-            this.isQueueCompleted = true;
+            // Set however enumeration ends, so the workers drain the queue and stop; an exception
+            // from EnumlateItems then fails the job through Task.WaitAll in RunJob.
+            try
+            {
+                this.EnumlateItems();
+            }
+            finally
+            {
+                this.isQueueCompleted = true;
+            }
         }
 
         private void ProcessProc()
@@ -98,10 +104,9 @@ namespace AzureStorageManager.ViewModels
                 if (item != null)
                 {
                     this.ProcessItem(item);
-                    // Several workers finish at once, so the count is raised atomically before it
-                    // is published.
-                    Interlocked.Increment(ref this._completedCount);
-                    this.CompletedItemCount = this._completedCount;
+                    // Several workers finish at once, so the count is raised atomically and the
+                    // value it was raised to is published.
+                    this.CompletedItemCount = Interlocked.Increment(ref this._completedCount);
                 }
             }
         }

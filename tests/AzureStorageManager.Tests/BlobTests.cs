@@ -289,17 +289,25 @@ namespace AzureStorageManager.Tests
             var parallel = LocalFolder();
             var serial = LocalFolder();
             var directory = LocalFolder();
+            // The serial job downloads into a folder that already holds a file, and keeps it.
             Directory.CreateDirectory(serial);
+            File.WriteAllText(Path.Combine(serial, "kept.txt"), "kept");
             Assert.Equal(JobStatuses.Completed, ui.Run(new JobDownloadContainerParallelViewModel { Container = node, LocalPath = parallel }).Status);
             Assert.Equal(JobStatuses.Completed, ui.Run(new JobDownloadContainerViewModel { Container = node, LocalPath = serial }).Status);
             Assert.Equal(JobStatuses.Completed, ui.Run(new JobDownloadDirectoryViewModel { Directory = (DirectoryViewModel)node.Folders.Single(), LocalPath = directory }).Status);
 
             AssertDownloaded(parallel, "append.log", "block.txt", "page.bin", "dir/sub/deep.txt");
-            AssertDownloaded(serial, "append.log", "block.txt", "page.bin", "dir/sub/deep.txt");
+            AssertDownloaded(serial, "append.log", "block.txt", "page.bin", "dir/sub/deep.txt", "kept.txt");
             AssertDownloaded(directory, "sub/deep.txt");
             Assert.Equal("append", File.ReadAllText(Path.Combine(serial, "append.log")));
             Assert.Equal("deep", File.ReadAllText(Path.Combine(parallel, "dir", "sub", "deep.txt")));
             Assert.Equal(512, new FileInfo(Path.Combine(parallel, "page.bin")).Length);
+
+            // A container gone from the service fails the download instead of leaving it running.
+            container.Delete();
+            var gone = new JobDownloadContainerParallelViewModel { Container = node, LocalPath = LocalFolder() };
+            Assert.True(ViewModelLocator.Main.AddJobAndRunAsync(gone).Wait(30000));
+            Assert.Equal(JobStatuses.Failed, gone.Status);
         }
 
         [Fact]
@@ -346,7 +354,11 @@ namespace AzureStorageManager.Tests
         [Fact]
         public void PasteCopiesContainersAndDirectoriesIntoContainers()
         {
-            var source = Node(NewContainer());
+            var sourceContainer = NewContainer();
+            // Snapshots and uncommitted blocks are not copied as blobs of their own.
+            sourceContainer.GetBlockBlobReference("block.txt").Snapshot();
+            sourceContainer.GetBlockBlobReference("pending.txt").PutBlock("AAAA", new MemoryStream(new byte[] { 1 }), null);
+            var source = Node(sourceContainer);
             var target = Node(NewContainer());
             var empty = Storage.Account.CreateCloudBlobClient().GetContainerReference(Storage.NewName("empty"));
             empty.Create();
@@ -356,7 +368,8 @@ namespace AzureStorageManager.Tests
             ViewModelLocator.Main.SelectedFolder = Node(empty);
             Assert.True(clipboard.CanPaste);
             clipboard.DoPaste();
-            ui.WaitFor(() => ViewModelLocator.Main.Jobs.Last() is JobCopyContainerViewModel j && j.Status == JobStatuses.Completed);
+            ui.WaitFor(() => ViewModelLocator.Main.Jobs.Last() is JobCopyContainerViewModel j && j.Status > JobStatuses.Running);
+            Assert.Equal(JobStatuses.Completed, ViewModelLocator.Main.Jobs.Last().Status);
             Assert.Equal(new[] { "append.log", "block.txt", "dir/sub/deep.txt", "page.bin" },
                 empty.ListBlobs(null, true).Cast<ICloudBlob>().Select(b => b.Name).OrderBy(n => n));
 

@@ -190,6 +190,26 @@ namespace AzureStorageManager.Tests
         }
 
         [Fact]
+        public void DriveBackupCopiesTheFolderTreeWithoutHiddenItems()
+        {
+            var share = NewShare();
+            var local = LocalFolder();
+            File.WriteAllText(Path.Combine(local, "root.txt"), "root");
+            File.WriteAllText(Path.Combine(local, ".hidden"), "hidden");
+            Directory.CreateDirectory(Path.Combine(local, "inner"));
+            File.WriteAllText(Path.Combine(local, "inner", "c.txt"), "c");
+
+            // A path that ends in a separator, as a drive root does, still names its folder.
+            var job = ui.Run(new JobBackupDriveToShareViewModel { Share = Node(share), Drive = local + Path.DirectorySeparatorChar });
+
+            Assert.Equal(JobStatuses.Completed, job.Status);
+            var backup = share.GetRootDirectoryReference().GetDirectoryReference(Path.GetFileName(local));
+            Assert.Equal("root", backup.GetFileReference("root.txt").DownloadText());
+            Assert.Equal("c", backup.GetDirectoryReference("inner").GetFileReference("c.txt").DownloadText());
+            Assert.False(backup.GetFileReference(".hidden").Exists());
+        }
+
+        [Fact]
         public void SelectedFilesAndWholeDirectoriesDownload()
         {
             var share = NewShare();
@@ -277,6 +297,11 @@ namespace AzureStorageManager.Tests
             Assert.Equal(JobStatuses.Completed, Paste(source, docs).Status);
             Assert.Equal("b", targetRoot.GetDirectoryReference("docs").GetDirectoryReference("docs").GetDirectoryReference("sub").GetFileReference("b.txt").DownloadText());
             Assert.Equal("top", targetRoot.GetDirectoryReference("docs").GetFileReference("top.txt").DownloadText());
+
+            // A blob directory copied into a share keeps its name as a share directory.
+            var fresh = Node(NewShare());
+            Assert.Equal(JobStatuses.Completed, ui.Run(new JobCopyBlobDirectoryToShareViewModel { Source = blobDir, Destination = fresh }).Status);
+            Assert.Equal("keep", fresh.Share.GetRootDirectoryReference().GetDirectoryReference("dir").GetFileReference("keep.txt").DownloadText());
 
             // Share files into a container or blob directory: the blob service is asked to copy
             // from the file's signed URL. The emulator copies only from itself, so it refuses the

@@ -185,6 +185,11 @@ namespace AzureStorageManager.Tests
 
             Assert.Equal(JobStatuses.Completed, job.Status);
             Assert.Equal(Enumerable.Range(0, 10).Select(i => "a/" + i.ToString("0000")), Keys(table.ExecuteQuery(new TableQuery())));
+
+            // A filter the service refuses fails the job instead of leaving it running.
+            var refused = new JobDeleteQueryEntitiesViewModelV2 { Table = node, FilterString = "RowKey is '0010'" };
+            Assert.True(ViewModelLocator.Main.AddJobAndRunAsync(refused).Wait(30000));
+            Assert.Equal(JobStatuses.Failed, refused.Status);
         }
 
         [Fact]
@@ -228,6 +233,8 @@ namespace AzureStorageManager.Tests
             var source = NewTable(150);
             var destination = Storage.Account.CreateCloudTableClient().GetTableReference(Storage.NewName("copy"));
             destination.Create();
+            var empty = Storage.Account.CreateCloudTableClient().GetTableReference(Storage.NewName("empty"));
+            empty.Create();
             var importExport = new ImportExportViewModel(ViewModelLocator.Main);
 
             ui.Invoke(() =>
@@ -242,6 +249,10 @@ namespace AzureStorageManager.Tests
             Assert.Equal(JobStatuses.Completed, job.Status);
             Assert.Equal(152, job.EntitiesCopied);
             Assert.Equal(Keys(source.ExecuteQuery(new TableQuery())), Keys(destination.ExecuteQuery(new TableQuery())));
+
+            // An empty table copies nothing and succeeds.
+            var emptyNode = (TableViewModel)importExport.SourceTables.Single(t => t.Name == empty.Name);
+            Assert.Equal(JobStatuses.Completed, ui.Run(new JobBackupTableViewModel { SourceTable = emptyNode, DestTable = importExport.DestinationTable }).Status);
         }
     }
 }

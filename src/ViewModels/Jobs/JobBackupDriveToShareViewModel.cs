@@ -14,8 +14,8 @@ namespace AzureStorageManager.ViewModels.Jobs
     {
         public JobBackupDriveToShareViewModel()
         {
-            // Both flags default to true and ThreadCount to 5, but the upload below reads none of
-            // them.
+            // Both flags default to true and ThreadCount to 5; the upload below reads the two
+            // flags, not ThreadCount.
             IgnoreAccessDenied = IgnoreHidden = true;
             ThreadCount = 5;
         }
@@ -43,9 +43,9 @@ namespace AzureStorageManager.ViewModels.Jobs
 
         private void UploadFolder(string localFolder, CloudFileDirectory cloudDirectory, FileDirectoryViewModel vmDirectory)
         {
-            // For a drive root such as "C:\" GetFileName returns an empty string, which becomes
-            // the directory name requested.
-            var name = Path.GetFileName(localFolder);
+            // A drive root such as "C:\" has no file name of its own, so the trailing separators
+            // and the colon are cut first: "C:\" gives the directory "C".
+            var name = Path.GetFileName(localFolder.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar));
             var newCloudDirectory = cloudDirectory.GetDirectoryReference(name);
             // Creating the directory first lets files and subfolders be placed in it; an existing
             // directory is reused.
@@ -58,21 +58,39 @@ namespace AzureStorageManager.ViewModels.Jobs
             {
                 foreach (var localFile in localFiles)
                 {
+                    if (IgnoreHidden && (File.GetAttributes(localFile) & FileAttributes.Hidden) != 0)
+                        continue;
                     var name2 = Path.GetFileName(localFile);
 
                     var newCloudFile = newCloudDirectory.GetFileReference(name2);
-                    // Uploads overwrite any file of the same name in the share.
-                    newCloudFile.UploadFromFile(localFile);
+                    // Uploads overwrite any file of the same name in the share. A file that may
+                    // not be read is passed over when IgnoreAccessDenied is set.
+                    try
+                    {
+                        newCloudFile.UploadFromFile(localFile);
+                    }
+                    catch (UnauthorizedAccessException) when (IgnoreAccessDenied)
+                    {
+                        continue;
+                    }
                     var vmFile = new ShareFileViewModel(newCloudFile);
                 }
             }
 
-            // Recursion goes depth first after the files of this folder; an access error from
-            // GetFiles or GetDirectories stops the whole job.
+            // Recursion goes depth first after the files of this folder; a subfolder that may not
+            // be read is passed over when IgnoreAccessDenied is set, and otherwise stops the job.
             var localFolders = Directory.GetDirectories(localFolder);
             foreach (var localFolder2 in localFolders)
             {
-                UploadFolder(localFolder2, newCloudDirectory, newVMDirectory);
+                if (IgnoreHidden && (File.GetAttributes(localFolder2) & FileAttributes.Hidden) != 0)
+                    continue;
+                try
+                {
+                    UploadFolder(localFolder2, newCloudDirectory, newVMDirectory);
+                }
+                catch (UnauthorizedAccessException) when (IgnoreAccessDenied)
+                {
+                }
             }
         }
     }

@@ -27,8 +27,10 @@ namespace AzureStorageManager.ViewModels.Jobs
         {
             CloudBlobDirectory cloudDirectory = Source.Directory;
             // Cutting the parent's prefix keeps the folder's own name in the target path: with
-            // parent "a/" and blob "a/b/c.txt", the file is named "b/c.txt".
+            // parent "a/" and blob "a/b/c.txt", the file is named "b/c.txt", in the share
+            // directory "b" made here.
             int prefixLength = cloudDirectory.Parent.Prefix.Length;
+            Destination.Directory.GetDirectoryReference(cloudDirectory.GetBlobDirectoryName()).CreateIfNotExists();
 
             // Read-only source links that last seven days, so copies still running later can read
             // the source.

@@ -33,9 +33,9 @@ namespace AzureStorageManager.ViewModels.Jobs
             BlobContinuationToken token = null;
             do
             {
-                // BlobListingDetails.All also lists snapshots and uncommitted blobs, and all of
-                // them are queued for copying.
-                var resultSegment = sourceContainer.ListBlobsSegmented(null, true, BlobListingDetails.All, Constants.GlobalConstants.MaxBlobsPerFetch, token, null, null);
+                // Only committed base blobs are listed, so snapshots and uncommitted blobs are not
+                // queued for copying.
+                var resultSegment = sourceContainer.ListBlobsSegmented(null, true, BlobListingDetails.None, Constants.GlobalConstants.MaxBlobsPerFetch, token, null, null);
                 // A new policy is built for each segment, each expiring one day after that segment
                 // was listed.
                 var blobSab = new SharedAccessBlobPolicy

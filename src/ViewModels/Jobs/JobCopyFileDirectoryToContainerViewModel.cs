@@ -36,8 +36,8 @@ namespace AzureStorageManager.ViewModels.Jobs
                 Permissions = SharedAccessFilePermissions.Read,
                 SharedAccessExpiryTime = DateTimeOffset.UtcNow.AddDays(7)
             };
-            // Only the top level is listed, so subdirectories are counted but not copied; every
-            // listed item still adds one to the total.
+            // Subdirectories go through CopyDirectory into blob directories of the same name;
+            // every listed item adds one to the total.
             foreach (var f in lstFilesAndDirs)
             {
                 if (f is CloudFile)
@@ -51,14 +51,19 @@ namespace AzureStorageManager.ViewModels.Jobs
                     // background.
                     InvokeAsync(() => Destination.AddFile(new BlockBlobViewModel(destBlob)));
                 }
+                else
+                {
+                    var dir = f as CloudFileDirectory;
+                    CopyDirectory(dir, new DirectoryViewModel(container.GetDirectoryReference(dir.Name)), sasPolciy);
+                }
 
                 ++TotalItemCount;
             }
         }
 
         /// <summary>
-        /// Copies the files of one directory into a blob directory, without going into
-        /// subdirectories.
+        /// Copies the files of one directory into a blob directory, and its subdirectories into
+        /// blob directories below it.
         /// </summary>
         private void CopyDirectory(CloudFileDirectory dirSource, DirectoryViewModel vmDirectory, SharedAccessFilePolicy sabp)
         {
@@ -73,6 +78,11 @@ namespace AzureStorageManager.ViewModels.Jobs
                     var destBlob = directory.GetBlockBlobReference(file.Name);
                     destBlob.StartCopy(file.GetUriWithSAS(sabp));
                     InvokeAsync(() => vmDirectory.AddFile(new BlockBlobViewModel(destBlob)));
+                }
+                else
+                {
+                    var dir = f as CloudFileDirectory;
+                    CopyDirectory(dir, new DirectoryViewModel(directory.GetDirectoryReference(dir.Name)), sabp);
                 }
 
                 ++TotalItemCount;

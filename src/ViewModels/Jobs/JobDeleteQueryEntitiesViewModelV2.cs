@@ -27,8 +27,8 @@ namespace AzureStorageManager.ViewModels.Jobs
         protected override void RunJob()
         {
             // Enumeration runs concurrently; this loop ends only once the queue is empty and
-            // enumeration has finished.
-            System.Threading.Tasks.Task.Run(() => EnumlateItems());
+            // enumeration has ended, and an exception it threw is then raised here.
+            var enumlateTask = System.Threading.Tasks.Task.Run(() => { try { EnumlateItems(); } finally { isEnumlateComplated = true; } });
             //
             // deque entities to delete
             while (queueResults.Count > 0 || !isEnumlateComplated)
@@ -39,7 +39,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                     Thread.Sleep(1000);
                     continue;
                 }
-                var results = queueResults.Dequeue();
+                queueResults.TryDequeue(out var results);
                 string pk = null;
                 List<DynamicTableEntity> batch = new List<DynamicTableEntity>();
                 foreach (var r in results)
@@ -69,12 +69,14 @@ namespace AzureStorageManager.ViewModels.Jobs
                     BatchDeleteEntities(batch);
                 }
             }
+            enumlateTask.GetAwaiter().GetResult();
         }
 
         /// <summary>
-        /// The queue and the flag are shared with the enumeration thread without locks.
+        /// The queue and the flag are shared with the enumeration thread; the queue is a
+        /// concurrent one.
         /// </summary>
-        Queue<List<DynamicTableEntity>> queueResults = new Queue<List<DynamicTableEntity>>();
+        ConcurrentQueue<List<DynamicTableEntity>> queueResults = new ConcurrentQueue<List<DynamicTableEntity>>();
         bool isEnumlateComplated = false;
 
         protected void EnumlateItems()

@@ -71,6 +71,7 @@ namespace AzureStorageManager.ViewModels.Jobs
         /// </summary>
         void EnumlateDirectory(CloudBlobDirectory cloudDir, string localPath)
         {
+            BlobExtensions.GetPathInFolder(LocalPath, localPath);
             if (!Directory.Exists(localPath))
                 Directory.CreateDirectory(localPath);
 
@@ -114,20 +115,20 @@ namespace AzureStorageManager.ViewModels.Jobs
             if (item.BlobItem is CloudPageBlob)
             {
                 var blob = (item.BlobItem as CloudPageBlob);
-                var filePath = Path.Combine(item.LocalPath, GetActualName(blob.Name));
+                var filePath = BlobExtensions.GetPathInFolder(LocalPath, Path.Combine(item.LocalPath, GetActualName(blob.Name)));
                 // FileMode.Create overwrites a local file that already exists.
                 blob.DownloadToFile(filePath, FileMode.Create);
             }
             else if(item.BlobItem is CloudBlockBlob)
             {
                 var blob = (item.BlobItem as CloudBlockBlob);
-                var filePath = Path.Combine(item.LocalPath, GetActualName(blob.Name));
+                var filePath = BlobExtensions.GetPathInFolder(LocalPath, Path.Combine(item.LocalPath, GetActualName(blob.Name)));
                 blob.DownloadToFile(filePath, FileMode.Create);
             }
             else if (item.BlobItem is CloudAppendBlob)
             {
                 var blob = (item.BlobItem as CloudAppendBlob);
-                var filePath = Path.Combine(item.LocalPath, GetActualName(blob.Name));
+                var filePath = BlobExtensions.GetPathInFolder(LocalPath, Path.Combine(item.LocalPath, GetActualName(blob.Name)));
                 blob.DownloadToFile(filePath, FileMode.Create);
             }
         }

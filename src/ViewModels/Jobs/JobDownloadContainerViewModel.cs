@@ -2,6 +2,7 @@ using AzureStorageManager.Resources;
 using Microsoft.WindowsAzure.Storage.Blob;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace AzureStorageManager.ViewModels.Jobs
 {
@@ -40,9 +41,10 @@ namespace AzureStorageManager.ViewModels.Jobs
 
         void DownloadBlobList(IEnumerable<IListBlobItem> lstBlobs, string localPath)
         {
-            // Directory.Delete without the recursive flag throws if the folder holds anything, so
-            // this only gets past a folder that already exists when it is empty.
-            if (Directory.Exists(localPath))
+            BlobExtensions.GetPathInFolder(LocalPath, localPath);
+            // Only an empty folder is deleted and made again; a folder that holds files keeps
+            // them, and blobs of the same name overwrite them.
+            if (Directory.Exists(localPath) && !Directory.EnumerateFileSystemEntries(localPath).Any())
                 Directory.Delete(localPath);
 
             if (!Directory.Exists(localPath))
@@ -55,19 +57,19 @@ namespace AzureStorageManager.ViewModels.Jobs
                     var blob = (blobItem as CloudBlockBlob);
                     // Only the last path segment is used, because the nesting comes from the
                     // recursion. For "a/b/c.txt" the file is "c.txt".
-                    var filePath = Path.Combine(localPath, GetActualName( blob.Name ));
+                    var filePath = BlobExtensions.GetPathInFolder(LocalPath, Path.Combine(localPath, GetActualName( blob.Name )));
                     blob.DownloadToFile(filePath, FileMode.Create);
                 }
                 else if (blobItem is CloudPageBlob)
                 {
                     var blob = (blobItem as CloudPageBlob);
-                    var filePath = Path.Combine(localPath, GetActualName(blob.Name));
+                    var filePath = BlobExtensions.GetPathInFolder(LocalPath, Path.Combine(localPath, GetActualName(blob.Name)));
                     blob.DownloadToFile(filePath, FileMode.Create);
                 }
                 else if (blobItem is CloudAppendBlob)
                 {
                     var blob = (blobItem as CloudAppendBlob);
-                    var filePath = Path.Combine(localPath, GetActualName(blob.Name));
+                    var filePath = BlobExtensions.GetPathInFolder(LocalPath, Path.Combine(localPath, GetActualName(blob.Name)));
                     blob.DownloadToFile(filePath, FileMode.Create);
                 }
                 else if (blobItem is CloudBlobDirectory)

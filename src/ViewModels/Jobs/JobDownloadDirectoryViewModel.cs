@@ -57,7 +57,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                     if (blobItem is ICloudBlob)
                     {
                         var blobSrc = (blobItem as ICloudBlob);
-                        var filePath = Path.Combine(localPath, GetActualName(blobSrc.Name));
+                        var filePath = BlobExtensions.GetPathInFolder(LocalPath, Path.Combine(localPath, GetActualName(blobSrc.Name)));
 
                         var downloadItem = new DownloadBlobDirectoryModel()
                         {
@@ -75,7 +75,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                         // For prefix "x/y/" the trim gives "x/y", and the subfolder is "y".
                         var subDirName = strSubDirName.Substring(idx + 1);
 
-                        var newLocalPath = Path.Combine(localPath, subDirName);
+                        var newLocalPath = BlobExtensions.GetPathInFolder(LocalPath, Path.Combine(localPath, subDirName));
                         EnumlateBlobDirectory(virtDir, newLocalPath);
                     }
                 }
