@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using AzureStorageManager.ViewModels.Properties;
+using AzureStorageManager.Helpers;
 
 namespace AzureStorageManager.UIControls
 {
@@ -25,7 +26,15 @@ namespace AzureStorageManager.UIControls
 
         private void btnGenerate_Click(object sender, RoutedEventArgs e)
         {
-            Properties.GenerateUriWithSASToken();
+            // An IP address that does not parse is reported instead of signing without it.
+            try
+            {
+                Properties.GenerateUriWithSASToken();
+            }
+            catch (System.ArgumentException ex)
+            {
+                MessageBoxHelper.Invalid(ex.Message);
+            }
         }
     }
 }

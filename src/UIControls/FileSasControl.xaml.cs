@@ -28,7 +28,15 @@ namespace AzureStorageManager.UIControls
         /// </summary>
         private void btnGenerate_Click(object sender, RoutedEventArgs e)
         {
-            Properties.GenerateUrlWithSASToken();
+            // An IP address that does not parse is reported instead of signing without it.
+            try
+            {
+                Properties.GenerateUrlWithSASToken();
+            }
+            catch (System.ArgumentException ex)
+            {
+                MessageBoxHelper.Invalid(ex.Message);
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using AzureStorageManager.ViewModels;
 using System.Windows.Controls;
 using System.Windows;
+using AzureStorageManager.Helpers;
 
 namespace AzureStorageManager.UIControls
 {
@@ -27,7 +28,15 @@ namespace AzureStorageManager.UIControls
         /// </summary>
         private void btnGenerate_Click(object sender, RoutedEventArgs e)
         {
-            Properties.GenerateUrlWithSASToken();
+            // An IP address that does not parse is reported instead of signing without it.
+            try
+            {
+                Properties.GenerateUrlWithSASToken();
+            }
+            catch (System.ArgumentException ex)
+            {
+                MessageBoxHelper.Invalid(ex.Message);
+            }
         }
     }
 }

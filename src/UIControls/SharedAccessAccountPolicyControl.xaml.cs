@@ -1,6 +1,7 @@
 using AzureStorageManager.ViewModels.Properties;
 using System.Windows.Controls;
 using System.Windows;
+using AzureStorageManager.Helpers;
 
 namespace AzureStorageManager.UIControls
 {
@@ -28,7 +29,15 @@ namespace AzureStorageManager.UIControls
         /// </summary>
         private void btnGenerate_Click(object sender, RoutedEventArgs e)
         {
-            Properties.GenerateUriWithSAS();
+            // An IP address that does not parse is reported instead of signing without it.
+            try
+            {
+                Properties.GenerateUriWithSAS();
+            }
+            catch (System.ArgumentException ex)
+            {
+                MessageBoxHelper.Invalid(ex.Message);
+            }
         }
     }
 }

@@ -148,6 +148,9 @@ namespace AzureStorageManager.ViewModels
         {
             // Cleared first so that reloading does not append to the previous list.
             this.lstProperties.Clear();
+            // The attributes are fetched first, so properties, length and metadata are all read
+            // as they stand on the service.
+            Blob.FetchAttributes();
             Microsoft.WindowsAzure.Storage.Blob.BlobProperties blobProperties = Blob.Properties;
 
             ListProperties(blobProperties);
@@ -160,9 +163,6 @@ namespace AzureStorageManager.ViewModels
 
             BlobLength = blobProperties.Length;
 
-            // Metadata is listed only after FetchAttributes. The properties and length above were
-            // read from Blob.Properties before that call.
-            Blob.FetchAttributes();
             ListMetadata(Blob.Metadata);
         }
 
@@ -190,19 +190,22 @@ namespace AzureStorageManager.ViewModels
             else
             {
                 // Permissions are left out so they come from the stored access policy. Start and
-                // expiry still go into the token.
+                // expiry go into the token where the stored policy has none, as the service
+                // refuses a token that repeats a field of its stored policy.
                 policy = new SharedAccessBlobPolicy()
                 {
                     SharedAccessExpiryTime = this.SharedAccessExpiryTime == null ? (DateTimeOffset?)null : (DateTimeOffset)this.SharedAccessExpiryTime,
                     SharedAccessStartTime = this.SharedAccessStartTime == null ? (DateTimeOffset?)null : (DateTimeOffset)this.SharedAccessStartTime                    
                 };
+                if (SelectedGroupPolicy.SharedAccessExpiryTime != null) policy.SharedAccessExpiryTime = null;
+                if (SelectedGroupPolicy.SharedAccessStartTime != null) policy.SharedAccessStartTime = null;
                 this.UriWithSASToken = GetUriWithSASToken(policy, null, groupPolicyIdentifier, protocols, IPAddressOrRange);
             }            
         }
 
         public async override System.Threading.Tasks.Task UpdateMetadata()
         {
-            Dictionary<string, string> dicMetadata = new Dictionary<string, string>();
+            Dictionary<string, string> dicMetadata = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
             foreach (MetadataViewModel mdVM in Metadata)
             {
@@ -211,8 +214,8 @@ namespace AzureStorageManager.ViewModels
                 if (!String.IsNullOrWhiteSpace(mdVM.Key) && !String.IsNullOrWhiteSpace(mdVM.Value))
                 {
                     string key = mdVM.Key.Trim();
-                    // When keys repeat after trimming, the first row wins. The dictionary
-                    // comparison is case-sensitive, so "a" and "A" are both kept.
+                    // When keys repeat after trimming, the first row wins. Metadata names ignore
+                    // case, so of "a" and "A" only the first is kept.
                     if (!dicMetadata.ContainsKey(key))
                     {
                         dicMetadata.Add(key, mdVM.Value);

@@ -73,6 +73,13 @@ namespace AzureStorageManager.ViewModels
             // "(None)" is the placeholder entry that UIRefresh adds first. Choosing it, or
             // choosing nothing, signs the link without a stored policy.
             string groupPolicyIdentifier = this.SelectedGroupPolicy == null || this.SelectedGroupPolicy.Key == "(None)" ? null : this.SelectedGroupPolicy.Key;
+            // The service refuses a token that repeats a field of its stored policy.
+            if (groupPolicyIdentifier != null)
+            {
+                if (this.SelectedGroupPolicy.Permissions != SharedAccessBlobPermissions.None) policy.Permissions = SharedAccessBlobPermissions.None;
+                if (this.SelectedGroupPolicy.SharedAccessExpiryTime != null) policy.SharedAccessExpiryTime = null;
+                if (this.SelectedGroupPolicy.SharedAccessStartTime != null) policy.SharedAccessStartTime = null;
+            }
 
             UriWithSASToken = this.GetUriWithSASToken(policy,
                 groupPolicyIdentifier,
@@ -269,8 +276,11 @@ namespace AzureStorageManager.ViewModels
 
         internal void AddSharedAccessPolicy()
         {
-            // The default name comes from the row count: with two policies the new key is "Key3".
-            var key = string.Format(@"Key{0}", this.collectionSAPs.Count + 1);
+            // The default name comes from the row count: with two policies the new key is "Key3",
+            // or the next number that no listed policy has.
+            var index = this.collectionSAPs.Count + 1;
+            while (this.collectionSAPs.Any(sap => sap.Key == string.Format(@"Key{0}", index))) index++;
+            var key = string.Format(@"Key{0}", index);
             this.collectionSAPs.Add(new SharedAccessPolicyForContainerViewModel(key, null));
         }
 

@@ -176,10 +176,7 @@ namespace AzureStorageManager.ViewModels
             }
             set
             {
-                if (!protocols.HasValue)
-                    protocols = SharedAccessProtocol.HttpsOnly;
-                else
-                    protocols = null;
+                protocols = value ? SharedAccessProtocol.HttpsOnly : (SharedAccessProtocol?)null;
                 RaisePropertyChanged(@"HttpsOnly");
             }
         }
@@ -203,31 +200,24 @@ namespace AzureStorageManager.ViewModels
 
         /// <summary>
         /// When both addresses are given they form a range, and a start address alone gives a
-        /// single address. An end address alone is ignored. If parsing fails this returns null, so
-        /// the link is signed without an IP restriction.
+        /// single address. An end address alone is ignored. If parsing fails this throws
+        /// ArgumentException, so no link is signed without the restriction.
         /// </summary>
         public IPAddressOrRange IPAddressOrRange
         {
             get
             {
-                try
+                if (!string.IsNullOrWhiteSpace(this.StartIPAddress) && !string.IsNullOrWhiteSpace(this.EndIPAddress))
                 {
-                    if (!string.IsNullOrWhiteSpace(this.StartIPAddress) && !string.IsNullOrWhiteSpace(this.EndIPAddress))
-                    {
-                        var range = new IPAddressOrRange(this.startIPAddress, this.endIPAddress);
-                        return range;
-                    }
-                    else if (!string.IsNullOrWhiteSpace(this.startIPAddress))
-                    {
-                        var range = new IPAddressOrRange(this.startIPAddress);
-                        return range;
-                    }
-                    else
-                    {
-                        return null;
-                    }
+                    var range = new IPAddressOrRange(this.startIPAddress, this.endIPAddress);
+                    return range;
                 }
-                catch
+                else if (!string.IsNullOrWhiteSpace(this.startIPAddress))
+                {
+                    var range = new IPAddressOrRange(this.startIPAddress);
+                    return range;
+                }
+                else
                 {
                     return null;
                 }
@@ -279,6 +269,13 @@ namespace AzureStorageManager.ViewModels
             SharedAccessFileHeaders headers = new SharedAccessFileHeaders();
             // The "(None)" entry or no selection means the link is signed without a stored policy.
             var groupPolicy = this.SelectedGroupPolicy == null || @"(None)".Equals(this.SelectedGroupPolicy.Key) ? null : this.SelectedGroupPolicy.Key;
+            // The service refuses a token that repeats a field of its stored policy.
+            if (groupPolicy != null)
+            {
+                if (this.SelectedGroupPolicy.Permissions != SharedAccessFilePermissions.None) policy.Permissions = SharedAccessFilePermissions.None;
+                if (this.SelectedGroupPolicy.SharedAccessExpiryTime != null) policy.SharedAccessExpiryTime = null;
+                if (this.SelectedGroupPolicy.SharedAccessStartTime != null) policy.SharedAccessStartTime = null;
+            }
 
             this.UriWithSASToken = this.File.GetUriWithSASToken(policy, headers,
                 groupPolicy,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using AzureStorageManager.Common;
 
 namespace AzureStorageManager.ViewModels
 {
@@ -16,11 +17,11 @@ namespace AzureStorageManager.ViewModels
 
         /// <summary>
         /// The edited rows as the metadata to write: rows with a blank key or a blank value are
-        /// skipped, keys are trimmed and the first of two equal keys wins.
+        /// skipped, keys are trimmed and the first of two equal keys, letter case aside, wins.
         /// </summary>
         protected Dictionary<string, string> GetEditedMetadata()
         {
-            Dictionary<string, string> metadata = new Dictionary<string, string>();
+            Dictionary<string, string> metadata = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
             foreach (var mvm in this.Metadata)
             {
@@ -81,9 +82,12 @@ namespace AzureStorageManager.ViewModels
 
         public void AddMetadata()
         {
-            // The default key comes from the row count: with three rows the new key is "Key4". The
-            // row has no value, so it is skipped on save until a value is filled in.
-            var key = string.Format(@"Key{0}", this.collectionMetadata.Count + 1);
+            // The default key comes from the row count: with three rows the new key is "Key4", or
+            // the next number that no row has. The row has no value, so it is skipped on save
+            // until a value is filled in.
+            var index = this.collectionMetadata.Count + 1;
+            while (this.collectionMetadata.ContainsKey(string.Format(@"Key{0}", index))) index++;
+            var key = string.Format(@"Key{0}", index);
             this.collectionMetadata.Add(new MetadataViewModel()
                 {
                     Key = key

@@ -43,29 +43,22 @@ namespace AzureStorageManager.ViewModels
 
         /// <summary>
         /// A range needs both addresses, start alone gives one address, only an end gives none;
-        /// parse errors also give null and no IP limit.
+        /// a parse error throws ArgumentException, so no token is made.
         /// </summary>
         public IPAddressOrRange IPAddressOrRange
         {
             get
             {
-                try
+                if (!string.IsNullOrWhiteSpace(StartIPAddress) && !string.IsNullOrWhiteSpace(EndIPAddress))
                 {
-                    if (!string.IsNullOrWhiteSpace(StartIPAddress) && !string.IsNullOrWhiteSpace(EndIPAddress))
-                    {
-                        return new IPAddressOrRange(startIPAddress, endIPAddress);
-                    }
-                    else if (!string.IsNullOrWhiteSpace(startIPAddress))
-                    {
-                        return new IPAddressOrRange(startIPAddress);
-                    }
-                    else
-                        return null;
+                    return new IPAddressOrRange(startIPAddress, endIPAddress);
                 }
-                catch
+                else if (!string.IsNullOrWhiteSpace(startIPAddress))
                 {
+                    return new IPAddressOrRange(startIPAddress);
+                }
+                else
                     return null;
-                }
             }
         }
 
@@ -176,8 +169,11 @@ namespace AzureStorageManager.ViewModels
         // Shared Access Policy
         public void AddSharedAccessPolicy()
         {
-            // Key is built from the count, so after a removal it may match an existing key.
-            string key = string.Format("Key{0}", collectionSAPs.Count);
+            // Key is built from the count, moved on past any key already listed, so after a
+            // removal it does not match an existing key.
+            int index = collectionSAPs.Count;
+            while (collectionSAPs.Any(sap => sap.Key == string.Format("Key{0}", index))) index++;
+            string key = string.Format("Key{0}", index);
             collectionSAPs.Add(new SharedAccessPolicyForQueueViewModel(key, null));
         }
         public void UpdateSharedAccessPolicies()
@@ -221,21 +217,14 @@ namespace AzureStorageManager.ViewModels
         }
 
         /// <summary>
-        /// The setter ignores its value and toggles between HTTPS only and no protocol limit.
+        /// True limits the token to HTTPS; false removes the protocol limit.
         /// </summary>
         public bool HttpsOnly
         {
             get { return (protocols.HasValue && protocols.Value == SharedAccessProtocol.HttpsOnly); }
             set
             {
-                if (!protocols.HasValue)
-                {
-                    protocols = SharedAccessProtocol.HttpsOnly;
-                }
-                else
-                {
-                    protocols = null;
-                }
+                protocols = value ? SharedAccessProtocol.HttpsOnly : (SharedAccessProtocol?)null;
                 this.RaisePropertyChanged("HttpsOnly");
             }
         }
@@ -264,7 +253,14 @@ namespace AzureStorageManager.ViewModels
             };
 
             // A group key of "(None)" counts as no stored policy, so only the ad hoc values here
-            // make up the token.
+            // make up the token. With a stored policy, the values it sets itself are left out, as
+            // the service refuses a token that repeats them.
+            if (this.SelectedGroupPolicy != null && !"(None)".Equals(this.SelectedGroupPolicy.Key))
+            {
+                if (this.SelectedGroupPolicy.Permissions != SharedAccessQueuePermissions.None) policy.Permissions = SharedAccessQueuePermissions.None;
+                if (this.SelectedGroupPolicy.SharedAccessExpiryTime != null) policy.SharedAccessExpiryTime = null;
+                if (this.SelectedGroupPolicy.SharedAccessStartTime != null) policy.SharedAccessStartTime = null;
+            }
             this.UriWithSASToken = queue.GetUriWithSASToken(policy, this.SelectedGroupPolicy == null || ("(None)".Equals(this.SelectedGroupPolicy.Key)) ? null : this.SelectedGroupPolicy.Key, this.protocols, this.IPAddressOrRange);
         }
 

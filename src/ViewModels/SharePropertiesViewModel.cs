@@ -128,9 +128,11 @@ namespace AzureStorageManager.ViewModels
 
         public void AddSharedAccessPolicy()
         {
-            // Key follows the current count, so after a deletion it can repeat an existing key,
-            // for example two items left then "Key2" added twice.
-            string key = string.Format("Key{0}", collectionSAPs.Count);
+            // Key follows the current count, moved on past any key already listed, so after a
+            // deletion it does not repeat an existing key.
+            int index = collectionSAPs.Count;
+            while (collectionSAPs.Any(sap => sap.Key == string.Format("Key{0}", index))) index++;
+            string key = string.Format("Key{0}", index);
             collectionSAPs.Add(new SharedAccessPolicyForShareViewModel()
             {
                 Key = key,
@@ -194,29 +196,22 @@ namespace AzureStorageManager.ViewModels
 
         /// <summary>
         /// Start and end give a range, start alone gives a single address, and only an end gives
-        /// none; unparsable input also gives null, so the token has no IP limit.
+        /// none; unparsable input throws ArgumentException, so no token is made.
         /// </summary>
         public IPAddressOrRange IPAddressOrRange
         {
             get
             {
-                try
+                if (!string.IsNullOrWhiteSpace(StartIPAddress) && !string.IsNullOrWhiteSpace(EndIPAddress))
                 {
-                    if (!string.IsNullOrWhiteSpace(StartIPAddress) && !string.IsNullOrWhiteSpace(EndIPAddress))
-                    {
-                        return new IPAddressOrRange(startIPAddress, endIPAddress);
-                    }
-                    else if (!string.IsNullOrWhiteSpace(startIPAddress))
-                    {
-                        return new IPAddressOrRange(startIPAddress);
-                    }
-                    else
-                        return null;
+                    return new IPAddressOrRange(startIPAddress, endIPAddress);
                 }
-                catch
+                else if (!string.IsNullOrWhiteSpace(startIPAddress))
                 {
+                    return new IPAddressOrRange(startIPAddress);
+                }
+                else
                     return null;
-                }
             }
         }
 
@@ -259,22 +254,14 @@ namespace AzureStorageManager.ViewModels
 
 
         /// <summary>
-        /// The setter ignores the assigned value and toggles: it sets HTTPS only when no protocol
-        /// is set and clears it otherwise.
+        /// True sets HTTPS only; false clears the protocol limit.
         /// </summary>
         public bool HttpsOnly
         {
             get { return (protocols.HasValue && protocols.Value == SharedAccessProtocol.HttpsOnly); }
             set
             {
-                if (!protocols.HasValue)
-                {
-                    protocols = SharedAccessProtocol.HttpsOnly;
-                }
-                else
-                {
-                    protocols = null;
-                }
+                protocols = value ? SharedAccessProtocol.HttpsOnly : (SharedAccessProtocol?)null;
                 this.RaisePropertyChanged("HttpsOnly");
             }
         }
@@ -326,7 +313,15 @@ namespace AzureStorageManager.ViewModels
             };
 
             // A selected group policy whose key is "(None)" counts as no policy, so the token
-            // carries only the ad hoc start, expiry and permissions set here.
+            // carries only the ad hoc start, expiry and permissions set here. With a stored
+            // policy, the values it sets itself are left out, as the service refuses a token that
+            // repeats them.
+            if (this.SelectedGroupPolicy != null && !"(None)".Equals(this.SelectedGroupPolicy.Key))
+            {
+                if (this.SelectedGroupPolicy.Permissions != SharedAccessFilePermissions.None) policy.Permissions = SharedAccessFilePermissions.None;
+                if (this.SelectedGroupPolicy.SharedAccessExpiryTime != null) policy.SharedAccessExpiryTime = null;
+                if (this.SelectedGroupPolicy.SharedAccessStartTime != null) policy.SharedAccessStartTime = null;
+            }
             this.UriWithSASToken = Share.GetUriWithSASToken(policy, this.SelectedGroupPolicy == null || ("(None)".Equals(this.SelectedGroupPolicy.Key)) ? null : this.SelectedGroupPolicy.Key, this.protocols, this.IPAddressOrRange);
         }
 

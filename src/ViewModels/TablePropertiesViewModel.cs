@@ -196,8 +196,11 @@ namespace AzureStorageManager.ViewModels
         public void AddSharedAccessPolicy()
         {
             // The key comes from the current count: with three policies listed the new one is
-            // named "Key3". It can match an existing key, for example after a removal.
-            string key = string.Format("Key{0}", collectionSAPs.Count);
+            // named "Key3", or the next number that no listed policy has, for example after a
+            // removal.
+            int index = collectionSAPs.Count;
+            while (collectionSAPs.Any(sap => sap.Key == string.Format("Key{0}", index))) index++;
+            string key = string.Format("Key{0}", index);
             collectionSAPs.Add(
                 new SharedAccessPolicyForTableViewModel(key)
             );
@@ -268,27 +271,18 @@ namespace AzureStorageManager.ViewModels
         {
             get
             {
-                try
+                // Both addresses give a range and the start alone gives a single address; an
+                // end without a start gives no restriction.
+                if (!string.IsNullOrWhiteSpace(StartIPAddress)
+                    && !string.IsNullOrWhiteSpace(EndIPAddress))
                 {
-                    // Both addresses give a range and the start alone gives a single address; an
-                    // end without a start gives no restriction.
-                    if (!string.IsNullOrWhiteSpace(StartIPAddress)
-                        && !string.IsNullOrWhiteSpace(EndIPAddress))
-                    {
-                        return new IPAddressOrRange(startIPAddress, endIPAddress);
-                    }
-                    else if (!string.IsNullOrWhiteSpace(startIPAddress))
-                    {
-                        return new IPAddressOrRange(startIPAddress);
-                    }
-                    return null;
+                    return new IPAddressOrRange(startIPAddress, endIPAddress);
                 }
-                catch
+                else if (!string.IsNullOrWhiteSpace(startIPAddress))
                 {
-                    // Any exception while building the range yields null, the same result as
-                    // leaving both fields empty.
-                    return null;
+                    return new IPAddressOrRange(startIPAddress);
                 }
+                return null;
             }
         }
 
@@ -332,18 +326,10 @@ namespace AzureStorageManager.ViewModels
                 return protocols.HasValue
                        && protocols.Value == SharedAccessProtocol.HttpsOnly;
             }
-            // The assigned value is ignored: each set switches between HttpsOnly and no protocol
-            // restriction.
+            // True sets HttpsOnly; false sets no protocol restriction.
             set
             {
-                if (!protocols.HasValue)
-                {
-                    protocols = SharedAccessProtocol.HttpsOnly;
-                }
-                else
-                {
-                    protocols = null;
-                }
+                protocols = value ? SharedAccessProtocol.HttpsOnly : (SharedAccessProtocol?)null;
                 RaisePropertyChanged("HttpsOnly");
             }
         }
@@ -458,8 +444,8 @@ namespace AzureStorageManager.ViewModels
 
         public void GenerateUrlWithSASToken()
         {
-            // The ad-hoc permissions and times are passed along together with any stored policy
-            // identifier chosen below.
+            // The ad-hoc permissions and times are passed along with any stored policy identifier
+            // chosen below, except those that the stored policy sets itself.
             SharedAccessTablePolicy policy = new SharedAccessTablePolicy
                                                  {
                                                      Permissions = Permissions,
@@ -470,6 +456,13 @@ namespace AzureStorageManager.ViewModels
             // ordinal, so "(none)" would be taken as a policy key.
             string groupPolicyIdentifier = (SelectedGroupPolicy == null || "(None)".Equals(SelectedGroupPolicy.Key, StringComparison.Ordinal))
                 ? null : SelectedGroupPolicy.Key;
+            // The service refuses a token that repeats a field of its stored policy.
+            if (groupPolicyIdentifier != null)
+            {
+                if (SelectedGroupPolicy.Permissions != SharedAccessTablePermissions.None) policy.Permissions = SharedAccessTablePermissions.None;
+                if (SelectedGroupPolicy.SharedAccessExpiryTime != null) policy.SharedAccessExpiryTime = null;
+                if (SelectedGroupPolicy.SharedAccessStartTime != null) policy.SharedAccessStartTime = null;
+            }
 
             UriWithSASToken =
                 Table.GetUriWithSASToken(policy, groupPolicyIdentifier,

@@ -1,6 +1,7 @@
 using System.Windows;
 using AzureStorageManager.ViewModels;
 using AzureStorageManager.ViewModels.BackgroundJobs;
+using AzureStorageManager.Helpers;
 
 namespace AzureStorageManager.Views
 {
@@ -29,7 +30,15 @@ namespace AzureStorageManager.Views
 
         private void btnGenerate_Click(object sender, RoutedEventArgs e)
         {
-            Properties.GenerateUrlWithSASToken();
+            // An IP address that does not parse is reported instead of signing without it.
+            try
+            {
+                Properties.GenerateUrlWithSASToken();
+            }
+            catch (System.ArgumentException ex)
+            {
+                MessageBoxHelper.Invalid(ex.Message);
+            }
         }
     }
 }

@@ -75,9 +75,15 @@ namespace AzureStorageManager.Tests
         {
             var storage = Storage.AddAccount();
             var properties = storage.Properties;
+            properties.HttpsOrHttp = true;
+            properties.HttpsOnly = false;
+            properties.StartIPAddress = "10.0.0.300";
+            Assert.Throws<System.ArgumentException>(() => properties.GenerateUriWithSAS());
+            properties.StartIPAddress = null;
             properties.GenerateUriWithSAS();
 
             Assert.StartsWith("?", properties.UriWithSASToken);
+            Assert.DoesNotContain("spr=", properties.UriWithSASToken);
             var client = new CloudBlobClient(Storage.Account.BlobEndpoint, new StorageCredentials(properties.UriWithSASToken));
             Assert.NotNull(client.ListContainersSegmented(null).Results);
 

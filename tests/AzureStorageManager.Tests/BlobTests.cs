@@ -199,8 +199,17 @@ namespace AzureStorageManager.Tests
             var props = Node(container).Properties;
             ui.Load(props);
 
+            // HTTP or HTTPS picked leaves the link unrestricted; an address that does not parse
+            // stops the link instead of dropping the restriction.
+            props.HttpsOrHttp = true;
+            props.HttpsOnly = false;
+            props.StartIPAddress = "10.0.0.300";
+            Assert.Throws<System.ArgumentException>(() => props.GenerateUriWithSASToken());
+            Assert.Null(props.UriWithSASToken);
+            props.StartIPAddress = null;
             props.GenerateUriWithSASToken();
 
+            Assert.DoesNotContain("spr=", props.UriWithSASToken);
             var listing = new WebClient().DownloadString(props.UriWithSASToken);
             Assert.Contains("<Name>block.txt</Name>", listing);
             Assert.Throws<WebException>(() => new WebClient().DownloadString(container.Uri + "?comp=list&restype=container"));

@@ -148,10 +148,25 @@ namespace AzureStorageManager.Tests
             var stored = share.GetPermissions().SharedAccessPolicies.Single();
             Assert.Equal(SharedAccessFilePermissions.Read | SharedAccessFilePermissions.Write, stored.Value.Permissions);
 
+            // A new policy's key stays unique after a row is deleted from the list.
+            ui.Invoke(() =>
+            {
+                props.AddSharedAccessPolicy();
+                props.SharedAccessPolicies.RemoveAt(0);
+                props.AddSharedAccessPolicy();
+            });
+            Assert.Equal(2, props.SharedAccessPolicies.Select(p => p.Key).Distinct().Count());
+
             ui.Load(props);
+            props.HttpsOrHttp = true;
+            props.HttpsOnly = false;
+            props.StartIPAddress = "10.0.0.300";
+            Assert.Throws<System.ArgumentException>(() => props.GenerateUrlWithSASToken());
+            props.StartIPAddress = null;
             props.GenerateUrlWithSASToken();
             Assert.StartsWith(share.Uri + "?", props.UriWithSASToken);
             Assert.Contains("sp=rl", props.UriWithSASToken);
+            Assert.DoesNotContain("spr=", props.UriWithSASToken);
         }
 
         [Fact]
@@ -254,9 +269,15 @@ namespace AzureStorageManager.Tests
             file.FetchAttributes();
             Assert.Equal("note", file.Metadata["Key1"]);
 
+            props.HttpsOrHttp = true;
+            props.HttpsOnly = false;
+            props.StartIPAddress = "10.0.0.300";
+            Assert.Throws<System.ArgumentException>(() => props.GenerateUrlWithSASToken());
+            props.StartIPAddress = null;
             props.GenerateUrlWithSASToken();
             Assert.StartsWith(file.Uri + "?", props.UriWithSASToken);
             Assert.Contains("sp=rl", props.UriWithSASToken);
+            Assert.DoesNotContain("spr=", props.UriWithSASToken);
         }
 
         private JobViewModel Paste(ItemViewModel copied, FolderViewModel target)

@@ -117,7 +117,13 @@ namespace AzureStorageManager.Tests
             Assert.Equal(SharedAccessQueuePermissions.Read | SharedAccessQueuePermissions.ProcessMessages, stored.Value.Permissions);
 
             props.Permissions = SharedAccessQueuePermissions.Read;
+            props.HttpsOrHttp = true;
+            props.HttpsOnly = false;
+            props.StartIPAddress = "10.0.0.300";
+            Assert.Throws<System.ArgumentException>(() => props.GenerateUrlWithSASToken());
+            props.StartIPAddress = null;
             props.GenerateUrlWithSASToken();
+            Assert.DoesNotContain("spr=", props.UriWithSASToken);
             var viaSas = new CloudQueue(new System.Uri(props.UriWithSASToken));
             Assert.Equal("visible", viaSas.PeekMessage().AsString);
         }

@@ -211,13 +211,37 @@ namespace AzureStorageManager.Tests
             props.SharedAccessExpiryTime = DateTime.UtcNow.AddHours(1);
             props.StartPartitionKey = "a";
             props.EndPartitionKey = "a";
+            props.HttpsOrHttp = true;
+            props.HttpsOnly = false;
+            props.StartIPAddress = "10.0.0.300";
+            Assert.Throws<ArgumentException>(() => props.GenerateUrlWithSASToken());
+            props.StartIPAddress = null;
             props.GenerateUrlWithSASToken();
+            Assert.DoesNotContain("spr=", props.UriWithSASToken);
             var uri = new Uri(props.UriWithSASToken);
             var viaSas = new CloudTable(new Uri(uri.GetLeftPart(UriPartial.Path)), new Microsoft.WindowsAzure.Storage.Auth.StorageCredentials(uri.Query));
             // The emulator reads through the signature but does not enforce its key range.
             Assert.Contains("spk=a", uri.Query);
             Assert.Contains("epk=a", uri.Query);
             Assert.Contains("a/0002", Keys(viaSas.ExecuteQuery(new TableQuery())));
+
+            // With the stored policy chosen, the token leaves out what the policy sets.
+            ui.Load(props);
+            props.SelectedGroupPolicy = props.GroupPolicies.Single(g => g.Key == stored.Key);
+            props.GenerateUrlWithSASToken();
+            Assert.Contains("si=" + stored.Key, props.UriWithSASToken);
+            Assert.DoesNotContain("sp=", props.UriWithSASToken);
+            Assert.DoesNotContain("se=", props.UriWithSASToken);
+            Assert.DoesNotContain("st=", props.UriWithSASToken);
+
+            // A new policy's key stays unique after a row is deleted from the list.
+            ui.Invoke(() =>
+            {
+                props.AddSharedAccessPolicy();
+                props.SharedAccessPolicies.RemoveAt(0);
+                props.AddSharedAccessPolicy();
+            });
+            Assert.Equal(2, props.SharedAccessPolicies.Select(p => p.Key).Distinct().Count());
 
             new JobCalcTableEntitiesCountViewModel { TableProperies = props }.Run();
             Assert.Equal(5, props.EntitiesCount);

@@ -96,12 +96,10 @@ namespace AzureStorageManager.ViewModels.Properties
             {
                 return protocols != null && (protocols.Value & SharedAccessProtocol.HttpsOnly) == SharedAccessProtocol.HttpsOnly;
             }
-            // Toggles between HTTPS only and no restriction regardless of the value assigned, so a
-            // binding must send alternating values.
+            // True restricts the link to HTTPS; false removes the restriction.
             set
             {
-                if (protocols == null) protocols = SharedAccessProtocol.HttpsOnly;
-                else protocols = null;
+                protocols = value ? SharedAccessProtocol.HttpsOnly : (SharedAccessProtocol?)null;
                 RaisePropertyChanged("HttpsOnly");
             }
         }
@@ -128,28 +126,21 @@ namespace AzureStorageManager.ViewModels.Properties
         #region IPAddressOrRange
         /// <summary>
         /// Both addresses give a range, only a start gives a single address, and otherwise null.
-        /// Text that fails to parse as an address also yields null and no error.
+        /// Text that fails to parse as an address throws ArgumentException, so no link is made.
         /// </summary>
         public IPAddressOrRange IPAddressOrRange
         {
             get
             {
-                try
+                if (!string.IsNullOrWhiteSpace(this.StartIPAddress) && !string.IsNullOrWhiteSpace(this.EndIPAddress))
                 {
-                    if (!string.IsNullOrWhiteSpace(this.StartIPAddress) && !string.IsNullOrWhiteSpace(this.EndIPAddress))
-                    {
-                        return new IPAddressOrRange(startIPAddress, endIPAddress);
-                    }
-                    else if (!string.IsNullOrWhiteSpace(this.startIPAddress))
-                    {
-                        return new IPAddressOrRange(startIPAddress);
-                    }
-                    return null;
+                    return new IPAddressOrRange(startIPAddress, endIPAddress);
                 }
-                catch
+                else if (!string.IsNullOrWhiteSpace(this.startIPAddress))
                 {
-                    return null;
+                    return new IPAddressOrRange(startIPAddress);
                 }
+                return null;
             }
         }
         #endregion

@@ -49,25 +49,18 @@ namespace AzureStorageManager.ViewModels.Properties
             // anything else gives null, so the policy carries no IP restriction.
             get
             {
-                // A malformed address makes the constructor throw; the catch turns that into null,
-                // which silently drops the IP restriction instead of reporting an error.
-                try
+                // A malformed address makes the constructor throw ArgumentException, so no token
+                // is made without the restriction.
+                // Only the end address set, with an empty start, falls through to null.
+                if (!string.IsNullOrWhiteSpace(StartIPAddress) && !string.IsNullOrWhiteSpace(EndIPAddress))
                 {
-                    // Only the end address set, with an empty start, falls through to null.
-                    if (!string.IsNullOrWhiteSpace(StartIPAddress) && !string.IsNullOrWhiteSpace(EndIPAddress))
-                    {
-                        return new IPAddressOrRange(startIPAddress, endIPAddress);
-                    }
-                    else if (!string.IsNullOrWhiteSpace(startIPAddress))
-                    {
-                        return new IPAddressOrRange(startIPAddress);
-                    }
-                    else
-                    {
-                        return null;
-                    }
+                    return new IPAddressOrRange(startIPAddress, endIPAddress);
                 }
-                catch
+                else if (!string.IsNullOrWhiteSpace(startIPAddress))
+                {
+                    return new IPAddressOrRange(startIPAddress);
+                }
+                else
                 {
                     return null;
                 }
@@ -191,14 +184,10 @@ namespace AzureStorageManager.ViewModels.Properties
                 // True only when a value is present and has the HttpsOnly bit.
                 return protocols.HasValue && (protocols.Value & SharedAccessProtocol.HttpsOnly) == SharedAccessProtocol.HttpsOnly; ;
             }
-            // The assigned value is ignored: each set flips between null and HttpsOnly, so a
-            // binding must call it only when the checkbox actually changes.
+            // True sets HttpsOnly; false sets no protocol restriction.
             set
             {
-                if (protocols.HasValue)
-                    protocols = null;
-                else
-                    protocols = SharedAccessProtocol.HttpsOnly;
+                protocols = value ? SharedAccessProtocol.HttpsOnly : (SharedAccessProtocol?)null;
                 RaisePropertyChanged("HttpsOnly");
             }
         }
@@ -218,6 +207,7 @@ namespace AzureStorageManager.ViewModels.Properties
                 // Only a true value does anything; setting false leaves the protocol unchanged.
                 if (value)
                     protocols = null;
+                RaisePropertyChanged("HttpsOnly");
             }
         }
 
