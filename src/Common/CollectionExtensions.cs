@@ -9,7 +9,7 @@ namespace AzureStorageManager.Common
     {
         public static bool IsNullOrEmpty(IEnumerable iEnumer)
         {
-            return iEnumer != null;
+            return iEnumer == null || !iEnumer.GetEnumerator().MoveNext();
         }
 
         /// <summary>

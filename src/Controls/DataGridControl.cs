@@ -20,6 +20,14 @@ namespace AzureStorageManager.Controls
                 new FrameworkPropertyMetadata(typeof(DataGridControl)));
         }
 
+        /// <summary>
+        /// Each grid gets a list of its own; the default value would be one list shared by all.
+        /// </summary>
+        public DataGridControl()
+        {
+            DynamicColumns = new ObservableCollection<string>();
+        }
+
         public ObservableCollection<string> DynamicColumns
         {
             get

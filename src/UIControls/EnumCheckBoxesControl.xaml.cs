@@ -47,11 +47,12 @@ namespace AzureStorageManager.UIControls
 
             var enumType = newValue.GetType();
 
-            // Only the first value of a new enum type builds the boxes; later values of the same
-            // type only update their checked state.
+            // The first value of a new enum type rebuilds the boxes in place of the old type's;
+            // later values of the same type only update their checked state.
             if (null != ctrEnumFlag && !enumType.IsEquivalentTo(ctrEnumFlag.EnumType))
             {
                 ctrEnumFlag.EnumType = enumType;
+                ctrEnumFlag.EnumFlags.Clear();
                 // Unboxing to int throws InvalidCastException unless the enum's underlying type is
                 // int.
                 int intValue = (int)newValue;

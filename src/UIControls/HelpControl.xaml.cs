@@ -2,6 +2,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 
 namespace AzureStorageManager.UIControls
 {
@@ -79,8 +80,11 @@ namespace AzureStorageManager.UIControls
 
             if (!string.IsNullOrWhiteSpace(resourceName))
             {
-                Stream resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
-                rtb.Selection.Load(resourceStream, DataFormats.Rtf);
+                // The whole document is replaced, and the stream closed once it is read.
+                using (Stream resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
+                {
+                    new TextRange(rtb.Document.ContentStart, rtb.Document.ContentEnd).Load(resourceStream, DataFormats.Rtf);
+                }
             }
         }
 

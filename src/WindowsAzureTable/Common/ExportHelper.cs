@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Globalization;
 using Microsoft.WindowsAzure.Storage.Table;
 using System.Reflection;
 
@@ -26,7 +27,8 @@ namespace WindowsAzureTable.Common
                 var dtPropType = ConvertToSQLDataType(propertyInfo.PropertyType);
                 sbTmpl.Append(dtPropType + " NULL, ");
             }
-            sbTmpl.Remove(sbTmpl.Length - 1, 1);
+            // Every column ends with ", ", so dropping the last two characters closes the list.
+            sbTmpl.Remove(sbTmpl.Length - 2, 2);
 
             sbTmpl.Append(") ON [PRIMARY] TEXTIMAGE_ON [PRIMARY]");
 
@@ -84,7 +86,7 @@ namespace WindowsAzureTable.Common
             sbTmpl.Append(string.Format("{0},", GetStringInSQLScript(dte.RowKey ?? string.Empty)));
             // Style 121 reads text in the form yyyy-MM-dd HH:mm:ss.fff regardless of the server's
             // language or date settings.
-            sbTmpl.Append(string.Format("convert(datetime, '{0}', 121),", dte.Timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff")));
+            sbTmpl.Append(string.Format("convert(datetime, '{0}', 121),", dte.Timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
             sbTmpl.Append(GetStringInSQLScript(dte.ETag) + ",");
             foreach (var prop in dte.Properties)
             {
@@ -111,7 +113,8 @@ namespace WindowsAzureTable.Common
                 case EdmType.Int64:
                     return string.Format("{0},", prop.Int64Value);
                 case EdmType.Double:
-                    return string.Format("{0},", prop.DoubleValue);
+                    // Invariant, so the decimal point is a point whatever the machine's culture.
+                    return string.Format(CultureInfo.InvariantCulture, "{0},", prop.DoubleValue);
                 case EdmType.DateTime:
                     // A missing date is written as SQL null instead of a converted string.
                     if (prop.DateTime == null)
@@ -119,7 +122,9 @@ namespace WindowsAzureTable.Common
                         return "null,";
                     }
 
-                    return string.Format("convert(datetime, '{0}', 121),", prop.DateTime.Value.ToString("yyyy-MM-dd HH:mm:ss.fff"));
+                    return string.Format("convert(datetime, '{0}', 121),", prop.DateTime.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
+                case EdmType.Guid:
+                    return prop.GuidValue == null ? "null," : string.Format("'{0}',", prop.GuidValue);
                 default:
                     throw new NotSupportedException();
             }
@@ -193,6 +198,14 @@ namespace WindowsAzureTable.Common
             else if (type == typeof(Guid))
             {
                 sqlType = "[uniqueidentifier]";
+            }
+            else if (type == typeof(bool))
+            {
+                sqlType = "[bit]";
+            }
+            else if (type == typeof(DateTimeOffset))
+            {
+                sqlType = "[datetimeoffset]";
             }
 
             return sqlType;
