@@ -250,7 +250,15 @@ namespace AzureStorageManager.UIControls
             // current query unchanged.
             if ((wdwResult.HasValue) && (wdwResult == true))
             {
-                Table.QueryString = Table.QueryBuilder.GetQueryString();
+                // A value that does not read as its property's type is reported, not sent.
+                try
+                {
+                    Table.QueryString = Table.QueryBuilder.GetQueryString();
+                }
+                catch (System.FormatException ex)
+                {
+                    MessageBoxHelper.Invalid(ex.Message);
+                }
             }
         }
 

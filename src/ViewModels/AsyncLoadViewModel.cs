@@ -75,7 +75,10 @@ namespace AzureStorageManager.ViewModels
             }
             catch (Exception)
             {
+                // Any other failure ends the load the same way: nothing half-loaded is shown.
+                this.IsLoading = false;
                 this.IsLoaded = false;
+                return;
             }
             finally
             {

@@ -36,17 +36,22 @@ namespace AzureStorageManager.ViewModels
             var blobClient = storageAccount.CreateCloudBlobClient();
             BlobClient = blobClient;
             BlobContinuationToken containerContinuationToken = null;
-            // The token is always null, so only the first segment of up to ContainersPerFetch
-            // containers is listed; metadata comes with each container.
-            foreach (var container in blobClient.ListContainersSegmented(null, ContainerListingDetails.Metadata, GlobalConstants.ContainersPerFetch, containerContinuationToken, null, null).Results)
+            // Segments of up to ContainersPerFetch containers are listed until the token runs
+            // out; metadata comes with each container.
+            do
             {
-                lstContainers.Add(new ContainerViewModel
+                var segment = blobClient.ListContainersSegmented(null, ContainerListingDetails.Metadata, GlobalConstants.ContainersPerFetch, containerContinuationToken, null, null);
+                foreach (var container in segment.Results)
                 {
-                    Name = container.Name,
-                    Container = container,
-                    Parent = this
-                });
-            }
+                    lstContainers.Add(new ContainerViewModel
+                    {
+                        Name = container.Name,
+                        Container = container,
+                        Parent = this
+                    });
+                }
+                containerContinuationToken = segment.ContinuationToken;
+            } while (containerContinuationToken != null);
         }
 
         public override void UIRefresh()

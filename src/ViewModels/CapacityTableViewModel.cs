@@ -46,13 +46,17 @@ namespace AzureStorageManager.ViewModels
             AnalyticsClient = analyticsClient;
             var table = analyticsClient.GetCapacityTable();
             Table = table;
-            var res = table.ExecuteQuery(new TableQuery<CapacityEntity>());
+            // Read as plain entities, which is what the item view models wrap.
+            var res = table.ExecuteQuery(new TableQuery());
+            lstItems.Clear();
+            foreach (var entity in res)
+                lstItems.Add(new TableEntityViewModel(entity));
         }
 
         public override void UIRefresh()
         {
-            // Copies lstItems into the bound Items; nothing shown here fills lstItems, so the list
-            // shows what was added elsewhere.
+            // Replaces the bound Items with the entities the last load read.
+            Items.Clear();
             lstItems.ForEach(i => Items.Add(i));
         }
         #endregion

@@ -145,9 +145,11 @@ namespace AzureStorageManager.ViewModels
                 {
                     var vmLocalFolder = vmFolder as LocalFolderViewModel;
 
-                    // This only creates a local reference and sends no request, because blob
-                    // directories exist only as name prefixes.
-                    Container.GetDirectoryReference(vmLocalFolder.Name);
+                    // Blob directories exist only as name prefixes, so each file under the folder
+                    // is uploaded under the folder's name with its relative path.
+                    var blobDirectory = Container.GetDirectoryReference(vmLocalFolder.Name);
+                    foreach (var filePath in System.IO.Directory.GetFiles(vmLocalFolder.FolderPath, "*", System.IO.SearchOption.AllDirectories))
+                        blobDirectory.GetBlockBlobReference(filePath.Substring(vmLocalFolder.FolderPath.Length).TrimStart('\\', '/').Replace('\\', '/')).UploadFromFile(filePath);
                 }
             }
         }

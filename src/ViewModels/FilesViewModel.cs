@@ -48,13 +48,17 @@ namespace AzureStorageManager.ViewModels
             FileClient = client;
             FileContinuationToken continueToken = null;
             // With ShareListingDetails.Metadata, each share's metadata comes back in the same
-            // listing call.
-            var segmentedList = client.ListSharesSegmented(null, ShareListingDetails.Metadata,
-                                                           GlobalConstants.SharesPerFetch, continueToken, null, null);
-            foreach (var blob in segmentedList.Results)
+            // listing call; the token is followed until every share is listed.
+            do
             {
-                lstShares.Add(new ShareViewModel(blob));
-            }
+                var segmentedList = client.ListSharesSegmented(null, ShareListingDetails.Metadata,
+                                                               GlobalConstants.SharesPerFetch, continueToken, null, null);
+                foreach (var blob in segmentedList.Results)
+                {
+                    lstShares.Add(new ShareViewModel(blob));
+                }
+                continueToken = segmentedList.ContinuationToken;
+            } while (continueToken != null);
         }
 
         /// <summary>

@@ -409,6 +409,8 @@ namespace AzureStorageManager.ViewModels
             }
             else
             {
+                // This is the last page now, so pages stored after it are dropped.
+                Pages.RemoveRange(CurrentPageIndex, Pages.Count - CurrentPageIndex);
                 HasMoreItems = false;
             }
         }

@@ -193,6 +193,9 @@ namespace AzureStorageManager.ViewModels
                 CanDownload = selectedFolder as Files.FileDirectoryViewModel != null || selectedFolder as ContainerViewModel != null
                     || selectedFolder as DirectoryViewModel != null;
 
+                // CanPaste is computed from SelectedFolder, so it is raised here by hand.
+                RaisePropertyChanged(() => CanPaste);
+
                 // The clipboard is told last, after every flag reflects the new selection.
                 ViewModelLocator.Clipboard.UpdateClipboardOnTreeItemSelectionChanged(selectedFolder);
             }
@@ -227,8 +230,8 @@ namespace AzureStorageManager.ViewModels
 
                 copiedItem = value;
                 RaisePropertyChanged(nameof(CopiedItem));
-                // CanPaste depends on CopiedItem and SelectedFolder; it is raised here only when
-                // CopiedItem changes.
+                // CanPaste depends on CopiedItem and SelectedFolder, so it is raised here and in
+                // the SelectedFolder setter.
                 RaisePropertyChanged(() => CanPaste);
             }
         }

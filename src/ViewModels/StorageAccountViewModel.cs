@@ -230,8 +230,9 @@ namespace AzureStorageManager.ViewModels
 
                 return false;
             }
-            catch
+            catch (System.Exception ex)
             {
+                VerifyMessage = ex.Message;
                 return false;
             }
         }

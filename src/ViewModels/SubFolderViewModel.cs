@@ -26,6 +26,8 @@ namespace AzureStorageManager.ViewModels
         {
             if (Directory == null) return;
 
+            lstFiles.Clear();
+            lstSubFolders.Clear();
             // Without flat listing, this returns only blobs and virtual subdirectories one level
             // down.
             var lstItems = Directory.ListBlobs();
@@ -69,11 +71,13 @@ namespace AzureStorageManager.ViewModels
         }
 
         /// <summary>
-        /// Must run on the UI thread after BackgroundLoading. The lists are not cleared, so each
-        /// call adds every loaded item again.
+        /// Must run on the UI thread after BackgroundLoading. The shown items are replaced by the
+        /// loaded ones.
         /// </summary>
         public override void UIRefresh()
         {
+            Files.Clear();
+            Folders.Clear();
             lstFiles.ForEach(f => AddFile(f));
             lstSubFolders.ForEach(f => AddFolder(f));
         }

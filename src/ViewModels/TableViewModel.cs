@@ -148,9 +148,9 @@ namespace AzureStorageManager.ViewModels
             else
             {
                 var now = DateTimeOffset.Now;
-                // Midnight uses the local date at UTC offset zero. Example: local date 5 March
-                // gives 5 March 00:00 +00:00, regardless of the local zone.
-                var filterTime = new DateTimeOffset(now.Year, now.Month, now.Day, 0, 0, 0, TimeSpan.Zero);
+                // Local midnight with the local zone's offset. Example: local date 5 March in a
+                // zone at +05:30 gives 5 March 00:00 +05:30, that is 4 March 18:30 UTC.
+                var filterTime = new DateTimeOffset(now.LocalDateTime.Date);
                 QueryString = TableQuery.GenerateFilterConditionForDate(nameof(TableEntity.Timestamp), QueryComparisons.GreaterThanOrEqual, filterTime);
             }
             // The flag flips after QueryString is set; the new filter applies on the next load,

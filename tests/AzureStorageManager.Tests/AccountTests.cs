@@ -68,6 +68,12 @@ namespace AzureStorageManager.Tests
                 Assert.Contains(type.Folders, f => f.Name == container);
                 Assert.Equal(type.Folders.Count, type.FolderCount);
             }
+
+            // A key that is no key at all leaves the node unloaded, so selecting it tries again.
+            var broken = new StorageViewModel { StorageAccount = new StorageAccountViewModel { StorageName = "broken", StorageConnectionString = Storage.ConnectionString("not a key") } };
+            var brokenBlobs = broken.StorageTypes.OfType<BlobsViewModel>().Single();
+            ui.Load(brokenBlobs);
+            Assert.False(brokenBlobs.IsLoaded);
         }
 
         [Fact]
@@ -96,6 +102,8 @@ namespace AzureStorageManager.Tests
         public void ToolbarFlagsFollowTheSelectedNode()
         {
             var main = new MainViewModel();
+            var raised = new System.Collections.Generic.List<string>();
+            main.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
             var storage = new StorageViewModel { StorageAccount = new StorageAccountViewModel { StorageName = "flags" } };
             var flags = new System.Func<string>(() => string.Concat(
                 main.CanNew ? "N" : "-", main.CanDelete ? "D" : "-", main.CanRemove ? "R" : "-",
@@ -108,6 +116,7 @@ namespace AzureStorageManager.Tests
             Assert.Equal("N-----", flags());
             main.SelectedFolder = new ContainerViewModel();
             Assert.Equal("-D-PW-", flags());
+            Assert.Contains("CanPaste", raised);
             main.SelectedFolder = new DirectoryViewModel();
             Assert.Equal("-D--W-", flags());
             main.SelectedFolder = new QueueViewModel();

@@ -336,6 +336,9 @@ namespace AzureStorageManager.Tests
         public void SnapshotsAreListedCreatedRestoredAndDeleted()
         {
             var container = NewContainer();
+            // Another blob whose name starts with this one's keeps its snapshot to itself.
+            container.GetBlockBlobReference("block.txt.old").UploadText("old");
+            container.GetBlockBlobReference("block.txt.old").Snapshot();
             var blob = (CloudFileViewModel)Node(container).Files.Single(f => f.Name == "block.txt");
             var snapshots = blob.Snapshots;
 

@@ -76,9 +76,21 @@ namespace AzureStorageManager.Tests
             node.FirstPage();
             Assert.Equal("b/y", node.Items.Single().PartitionKey + "/" + node.Items.Single().RowKey);
 
-            node.ShowToday();
-            Assert.True(node.IsShowToday);
-            Assert.StartsWith("Timestamp ge datetime'" + DateTime.Now.ToString("yyyy-MM-dd") + "T00:00:00", node.QueryString);
+            // Today starts at local midnight, here in a zone off UTC.
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Kolkata");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                node.ShowToday();
+                Assert.True(node.IsShowToday);
+                Assert.StartsWith("Timestamp ge datetime'" + DateTime.Today.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss"), node.QueryString);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
             node.ShowToday();
             Assert.Equal(string.Empty, node.QueryString);
         }
@@ -117,8 +129,15 @@ namespace AzureStorageManager.Tests
             third.SelectedAndOr = "or";
             third.SelectedProperty = builder.Properties.Single(p => p.Name == "RowKey");
             third.Value = "y";
+            // A date property is compared as a date.
+            builder.AddClause();
+            var fourth = builder.Clauses.Last();
+            fourth.SelectedProperty = builder.Properties.Single(p => p.Name == "Timestamp");
+            fourth.SelectedOperator = builder.Operators.Single(o => o.Name == "ge");
+            fourth.Value = DateTimeOffset.UtcNow.AddHours(-1).ToString("o");
 
             node.QueryString = builder.GetQueryString();
+            Assert.Contains("Timestamp ge datetime'", node.QueryString);
             ui.Load(node);
 
             Assert.Equal(new[] { "a/0001", "a/0002", "b/y" }, node.Items.Select(i => i.PartitionKey + "/" + i.RowKey));

@@ -88,11 +88,11 @@ namespace AzureStorageManager.ViewModels.Blobs
         {
             lstSnapshots.Clear();
 
-            // Prefix listing by the full name also returns other blobs whose names start with it;
-            // the IsSnapshot filter drops base blobs but keeps such snapshots. The cast needs
-            // every listed item to be a blob, which the flat listing (true) ensures.
+            // Prefix listing by the full name also returns other blobs whose names start with it,
+            // so only snapshots of this very name are kept. The cast needs every listed item to be
+            // a blob, which the flat listing (true) ensures.
             IEnumerable<SDKBlob.IListBlobItem> snapshots = CloudFile.Container
-                    .ListBlobs(CloudFile.FullName, true, SDKBlob.BlobListingDetails.Snapshots).Where(x => ((SDKBlob.ICloudBlob)x).IsSnapshot)
+                    .ListBlobs(CloudFile.FullName, true, SDKBlob.BlobListingDetails.Snapshots).Where(x => ((SDKBlob.ICloudBlob)x).IsSnapshot && ((SDKBlob.ICloudBlob)x).Name == CloudFile.FullName)
                     .ToList();
 
             foreach (SDKBlob.IListBlobItem entity in snapshots)

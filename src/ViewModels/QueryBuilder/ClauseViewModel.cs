@@ -109,12 +109,22 @@ namespace AzureStorageManager.ViewModels.QueryBuilder
 
         /// <summary>
         /// Returns null until both a property and an operator are chosen; the builder then skips
-        /// this clause. The value is sent as a string condition whatever the property's type.
+        /// this clause. The value is read as the property's type, so a date is compared as a date;
+        /// text that does not read as that type throws FormatException.
         /// </summary>
         public string GetQueryString()
         {
             if (SelectedProperty == null || SelectedOperator == null)
                 return null;
+            switch (SelectedProperty.PropertyType)
+            {
+                case EdmType.DateTime: return TableQuery.GenerateFilterConditionForDate(SelectedProperty.Name, SelectedOperator.Name, DateTimeOffset.Parse(Value));
+                case EdmType.Int32: return TableQuery.GenerateFilterConditionForInt(SelectedProperty.Name, SelectedOperator.Name, int.Parse(Value));
+                case EdmType.Int64: return TableQuery.GenerateFilterConditionForLong(SelectedProperty.Name, SelectedOperator.Name, long.Parse(Value));
+                case EdmType.Double: return TableQuery.GenerateFilterConditionForDouble(SelectedProperty.Name, SelectedOperator.Name, double.Parse(Value));
+                case EdmType.Boolean: return TableQuery.GenerateFilterConditionForBool(SelectedProperty.Name, SelectedOperator.Name, bool.Parse(Value));
+                case EdmType.Guid: return TableQuery.GenerateFilterConditionForGuid(SelectedProperty.Name, SelectedOperator.Name, Guid.Parse(Value));
+            }
             return TableQuery.GenerateFilterCondition(SelectedProperty.Name, SelectedOperator.Name, Value);
         }
 
