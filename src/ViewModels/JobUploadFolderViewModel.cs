@@ -26,17 +26,17 @@ namespace AzureStorageManager.ViewModels
         /// The top folder's own name becomes the first segment of every blob name. For example,
         /// C:\a\b\x.txt uploaded from C:\a gives "a/b/x.txt".
         /// </summary>
-        protected override void EnumlateItems()
+        protected override void EnumerateItems()
         {
             var dicFolder = new DirectoryInfo(Folder);
-            EnumlateDirectory(dicFolder.FullName, dicFolder.Name);
+            EnumerateDirectory(dicFolder.FullName, dicFolder.Name);
         }
 
         /// <summary>
         /// Recursive. Files of a folder are queued before its subfolders are visited. Blob names
         /// always use "/" as the separator, whatever the local path separator is.
         /// </summary>
-        private void EnumlateDirectory(string dir, string prefix = null)
+        private void EnumerateDirectory(string dir, string prefix = null)
         {
             var files = System.IO.Directory.GetFiles(dir);
             if (files != null && files.Length != 0)
@@ -61,7 +61,7 @@ namespace AzureStorageManager.ViewModels
                 {
                     var dicInfo = new DirectoryInfo(directory);
                     var newPrefix = (prefix == null) ? dicInfo.Name : prefix + "/" + dicInfo.Name;
-                    EnumlateDirectory(directory, newPrefix);
+                    EnumerateDirectory(directory, newPrefix);
                 }
             }
         }

@@ -28,7 +28,7 @@ namespace AzureStorageManager.ViewModels
         protected override void RunJob()
         {
             List<Task> tasks = new List<Task>();
-            var taskEnum = Task.Run(() => this.EnumlateProc());
+            var taskEnum = Task.Run(() => this.EnumerateProc());
             tasks.Add(taskEnum);
             for (int i = 0; i < this.ThreadsCount; i++)
             {
@@ -38,7 +38,7 @@ namespace AzureStorageManager.ViewModels
             Task.WaitAll(tasks.ToArray());
         }
 
-        protected abstract void EnumlateItems();
+        protected abstract void EnumerateItems();
 
         protected virtual void ProcessItem(T item)
         {
@@ -63,13 +63,13 @@ namespace AzureStorageManager.ViewModels
             }
         }
 
-        private void EnumlateProc()
+        private void EnumerateProc()
         {
             // Set however enumeration ends, so the workers drain the queue and stop; an exception
-            // from EnumlateItems then fails the job through Task.WaitAll in RunJob.
+            // from EnumerateItems then fails the job through Task.WaitAll in RunJob.
             try
             {
-                this.EnumlateItems();
+                this.EnumerateItems();
             }
             finally
             {

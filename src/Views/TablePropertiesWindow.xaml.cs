@@ -20,12 +20,12 @@ namespace AzureStorageManager.Views
 
         private void btnCalcEntitiesCount_Click(object sender, RoutedEventArgs e)
         {
-            new JobCalcTableEntitiesCountViewModel { TableProperies = Properties }.QueueJob();
+            new JobCalcTableEntitiesCountViewModel { TableProperties = Properties }.QueueJob();
         }
 
         private void btnCalcTableSize_Click(object sender, RoutedEventArgs e)
         {
-            new JobCalcTableSizeViewModel { TableProperies = Properties }.QueueJob();
+            new JobCalcTableSizeViewModel { TableProperties = Properties }.QueueJob();
         }
 
         private void btnGenerate_Click(object sender, RoutedEventArgs e)

@@ -262,10 +262,10 @@ namespace AzureStorageManager.Tests
             });
             Assert.Equal(2, props.SharedAccessPolicies.Select(p => p.Key).Distinct().Count());
 
-            new JobCalcTableEntitiesCountViewModel { TableProperies = props }.Run();
+            new JobCalcTableEntitiesCountViewModel { TableProperties = props }.Run();
             Assert.Equal(5, props.EntitiesCount);
             Assert.Equal(2, props.PartitionCount);
-            new JobCalcTableSizeViewModel { TableProperies = props }.Run();
+            new JobCalcTableSizeViewModel { TableProperties = props }.Run();
             // Three entities "a"/"000n" with an Int32 Size, "b"/"x" with the string "bee", "b"/"y" with nothing.
             Assert.Equal(3 * (4 + 10 + 8 + 8 + 4) + (4 + 4 + 8 + 8 + 10) + (4 + 4), props.TableSize);
         }

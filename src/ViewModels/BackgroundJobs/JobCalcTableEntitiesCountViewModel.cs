@@ -11,13 +11,13 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
     /// </summary>
     class JobCalcTableEntitiesCountViewModel : BackgroundJobViewModel
     {
-        public TablePropertiesViewModel TableProperies { get; set; }
+        public TablePropertiesViewModel TableProperties { get; set; }
 
         protected override void RunJob()
         {
-            TableProperies.EntitiesCount = 0;
-            TableProperies.PartitionCount = 0;
-            var cloudTable = TableProperies.Table.Table;
+            TableProperties.EntitiesCount = 0;
+            TableProperties.PartitionCount = 0;
+            var cloudTable = TableProperties.Table.Table;
             // The set lasts across segments, so a partition split over several segments is still
             // counted once.
             HashSet<String> partitionKeysVisited = new HashSet<string>();
@@ -38,7 +38,7 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
             {
                 var queryResult = cloudTable.ExecuteQuerySegmented(tableQuery, continuationToken, null, null);
 
-                TableProperies.EntitiesCount += queryResult.Results.Count;
+                TableProperties.EntitiesCount += queryResult.Results.Count;
 
                 foreach (var dynEntity in queryResult.Results)
                 {
@@ -47,7 +47,7 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
                     if (!partitionKeysVisited.Contains(dynEntity.PartitionKey))
                     {
                         partitionKeysVisited.Add(dynEntity.PartitionKey);
-                        TableProperies.PartitionCount += 1;
+                        TableProperties.PartitionCount += 1;
                     }                    
                 }
 
@@ -60,13 +60,13 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
 
         protected override void StartJob()
         {
-            TableProperies.CanCalcEntitiesCount = false;
+            TableProperties.CanCalcEntitiesCount = false;
             base.StartJob();
         }
 
         protected override void EndJob()
         {
-            TableProperies.CanCalcEntitiesCount = true;
+            TableProperties.CanCalcEntitiesCount = true;
             base.EndJob();
         }
     }

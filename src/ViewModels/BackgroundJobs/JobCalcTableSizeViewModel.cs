@@ -11,13 +11,13 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
     /// </summary>
     class JobCalcTableSizeViewModel : BackgroundJobViewModel
     {
-        public TablePropertiesViewModel TableProperies { get; set; }
+        public TablePropertiesViewModel TableProperties { get; set; }
 
         protected override void RunJob()
         {
-            TableProperies.TableSize = 0;
-            TableProperies.EntitiesCount = 0;
-            var cloudTable = TableProperies.Table.Table;
+            TableProperties.TableSize = 0;
+            TableProperties.EntitiesCount = 0;
+            var cloudTable = TableProperties.Table.Table;
             TableContinuationToken continuationToken = null;
             // No column selection, so every property comes back and can be sized.
             TableQuery tableQuery = new TableQuery();
@@ -31,8 +31,8 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
                 {
                     size += GetTableEntitySize(dynEntity);
                 });
-                TableProperies.TableSize += size;
-                TableProperies.EntitiesCount += queryResult.Results.Count;
+                TableProperties.TableSize += size;
+                TableProperties.EntitiesCount += queryResult.Results.Count;
                 continuationToken = queryResult.ContinuationToken;
 
             } while (continuationToken != null);
@@ -40,17 +40,17 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
 
         protected override void StartJob()
         {
-            TableProperies.CanCalcTableSize = false;
+            TableProperties.CanCalcTableSize = false;
             // Entity counting is turned off as well because this job also resets and rewrites
             // EntitiesCount.
-            TableProperies.CanCalcEntitiesCount = false;
+            TableProperties.CanCalcEntitiesCount = false;
             base.StartJob();
         }
 
         protected override void EndJob()
         {
-            TableProperies.CanCalcTableSize = true;
-            TableProperies.CanCalcEntitiesCount = true;
+            TableProperties.CanCalcTableSize = true;
+            TableProperties.CanCalcEntitiesCount = true;
             base.EndJob();
         }
 

@@ -23,7 +23,7 @@ namespace AzureStorageManager.ViewModels.Jobs
 
         public ContainerViewModel Destination { get; set; }
 
-        protected override void EnumlateItems()
+        protected override void EnumerateItems()
         {
             var blobDir = this.Source.Directory;
 

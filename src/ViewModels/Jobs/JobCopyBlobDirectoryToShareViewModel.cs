@@ -23,7 +23,7 @@ namespace AzureStorageManager.ViewModels.Jobs
         public DirectoryViewModel Source { get; set; }
         public ShareViewModel Destination { get; set; }
 
-        protected override void EnumlateItems()
+        protected override void EnumerateItems()
         {
             CloudBlobDirectory cloudDirectory = Source.Directory;
             // Cutting the parent's prefix keeps the folder's own name in the target path: with

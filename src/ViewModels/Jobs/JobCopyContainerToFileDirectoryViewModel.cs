@@ -25,7 +25,7 @@ namespace AzureStorageManager.ViewModels.Jobs
 
         public FileDirectoryViewModel Destination { get; set; }
 
-        protected override void EnumlateItems()
+        protected override void EnumerateItems()
         {
             var container = this.Source.Container;
             var fileDirectory = this.Destination.Directory;

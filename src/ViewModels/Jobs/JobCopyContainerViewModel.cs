@@ -23,7 +23,7 @@ namespace AzureStorageManager.ViewModels.Jobs
 
         public ContainerViewModel Destination { get; set; }
 
-        protected override void EnumlateItems()
+        protected override void EnumerateItems()
         {
             // When both containers share a parent, the source URI is used without a link
             // signature; otherwise a read-only link is attached.

@@ -31,7 +31,7 @@ namespace AzureStorageManager.ViewModels.Jobs
             var lstFilesAndDirs = dirSource.ListFilesAndDirectories();
             // The source URIs carry a read-only SAS valid for seven days, so each server-side copy
             // must be able to read its source within that window.
-            var sasPolciy = new SharedAccessFilePolicy
+            var sasPolicy = new SharedAccessFilePolicy
             {
                 Permissions = SharedAccessFilePermissions.Read,
                 SharedAccessExpiryTime = DateTimeOffset.UtcNow.AddDays(7)
@@ -46,7 +46,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                     var destBlob = container.GetBlockBlobReference(file.Name);
                     // StartCopy only schedules a server-side copy; the blob may still be pending
                     // when it is added to the list.
-                    destBlob.StartCopy(file.GetUriWithSAS(sasPolciy));
+                    destBlob.StartCopy(file.GetUriWithSAS(sasPolicy));
                     // The view model is added on the UI thread because this job runs in the
                     // background.
                     InvokeAsync(() => Destination.AddFile(new BlockBlobViewModel(destBlob)));
@@ -54,7 +54,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                 else
                 {
                     var dir = f as CloudFileDirectory;
-                    CopyDirectory(dir, new DirectoryViewModel(container.GetDirectoryReference(dir.Name)), sasPolciy);
+                    CopyDirectory(dir, new DirectoryViewModel(container.GetDirectoryReference(dir.Name)), sasPolicy);
                 }
 
                 ++TotalItemCount;

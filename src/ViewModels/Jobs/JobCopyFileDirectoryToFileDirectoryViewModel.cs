@@ -38,7 +38,7 @@ namespace AzureStorageManager.ViewModels.Jobs
             var lstFilesAndDirs = dirSource.ListFilesAndDirectories();
             // A fresh seven-day read-only SAS policy is built on each recursive call, so each
             // directory level gets its own expiry.
-            var sasPolciy = new SharedAccessFilePolicy
+            var sasPolicy = new SharedAccessFilePolicy
             {
                 Permissions = SharedAccessFilePermissions.Read,
                 SharedAccessExpiryTime = DateTimeOffset.UtcNow.AddDays(7)
@@ -50,7 +50,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                 {
                     var file = f as CloudFile;
                     var destFile = destDirCloud.GetFileReference(file.Name);
-                    destFile.StartCopy(file.GetUriWithSAS(sasPolciy));
+                    destFile.StartCopy(file.GetUriWithSAS(sasPolicy));
                     InvokeAsync(() => vmFileDir.AddFile(new ShareFileViewModel(destFile)));
                 }
                 else

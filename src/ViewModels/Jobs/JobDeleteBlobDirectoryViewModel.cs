@@ -39,7 +39,7 @@ namespace AzureStorageManager.ViewModels.Jobs
             });
         }
 
-        protected override void EnumlateItems()
+        protected override void EnumerateItems()
         {
             var dir = Directory.Directory;
 

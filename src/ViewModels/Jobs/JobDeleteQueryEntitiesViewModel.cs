@@ -39,7 +39,7 @@ namespace AzureStorageManager.ViewModels.Jobs
             lstEntities.Clear();
         }
 
-        protected override void EnumlateItems()
+        protected override void EnumerateItems()
         {
             var cloudTable = Table.Table;
             // Only the keys are fetched, since a delete needs nothing else; the wildcard ETag is

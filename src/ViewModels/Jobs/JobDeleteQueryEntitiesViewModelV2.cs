@@ -28,10 +28,10 @@ namespace AzureStorageManager.ViewModels.Jobs
         {
             // Enumeration runs concurrently; this loop ends only once the queue is empty and
             // enumeration has ended, and an exception it threw is then raised here.
-            var enumlateTask = System.Threading.Tasks.Task.Run(() => { try { EnumlateItems(); } finally { isEnumlateComplated = true; } });
+            var enumerateTask = System.Threading.Tasks.Task.Run(() => { try { EnumerateItems(); } finally { isEnumerationCompleted = true; } });
             //
             // deque entities to delete
-            while (queueResults.Count > 0 || !isEnumlateComplated)
+            while (queueResults.Count > 0 || !isEnumerationCompleted)
             {
                 if (queueResults.Count == 0)
                 {
@@ -69,7 +69,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                     BatchDeleteEntities(batch);
                 }
             }
-            enumlateTask.GetAwaiter().GetResult();
+            enumerateTask.GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -77,9 +77,9 @@ namespace AzureStorageManager.ViewModels.Jobs
         /// concurrent one.
         /// </summary>
         ConcurrentQueue<List<DynamicTableEntity>> queueResults = new ConcurrentQueue<List<DynamicTableEntity>>();
-        bool isEnumlateComplated = false;
+        bool isEnumerationCompleted = false;
 
-        protected void EnumlateItems()
+        protected void EnumerateItems()
         {
             var cloudTable = Table.Table;
             var query = new TableQuery
@@ -99,7 +99,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                 TotalItemCount += queryResults.Results.Count;
                 token = queryResults.ContinuationToken;
             } while (token != null);
-            isEnumlateComplated = true;
+            isEnumerationCompleted = true;
         }
 
         private void BatchDeleteEntities(List<DynamicTableEntity> lstEntities)

@@ -27,7 +27,7 @@ namespace AzureStorageManager.ViewModels.Jobs
         /// Goes through the listing a segment at a time until the continuation token comes back
         /// null.
         /// </summary>
-        protected override void EnumlateItems()
+        protected override void EnumerateItems()
         {
             var cloudContainer = Container.Container;
 
@@ -44,7 +44,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                         int idx = strSubDirName.LastIndexOf('/');
                         var subDirName = strSubDirName.Substring(idx + 1);
                         var newLocalPath = Path.Combine(LocalPath, subDirName);
-                        EnumlateDirectory(virtDir, newLocalPath);
+                        EnumerateDirectory(virtDir, newLocalPath);
                     }
                     else
                     {
@@ -69,7 +69,7 @@ namespace AzureStorageManager.ViewModels.Jobs
         /// Creates the local folder before any of its blobs are queued, so workers always find the
         /// target folder there.
         /// </summary>
-        void EnumlateDirectory(CloudBlobDirectory cloudDir, string localPath)
+        void EnumerateDirectory(CloudBlobDirectory cloudDir, string localPath)
         {
             BlobExtensions.GetPathInFolder(LocalPath, localPath);
             if (!Directory.Exists(localPath))
@@ -88,7 +88,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                         int idx = strSubDirName.LastIndexOf('/');
                         var subDirName = strSubDirName.Substring(idx + 1);
                         var newLocalPath = Path.Combine(localPath, subDirName);
-                        EnumlateDirectory(virtDir, newLocalPath);
+                        EnumerateDirectory(virtDir, newLocalPath);
                     }
                     else
                     {

@@ -37,12 +37,12 @@ namespace AzureStorageManager.ViewModels.Jobs
             item.CloudBlob.DownloadToFile(item.FileName, FileMode.Create);
         }
 
-        protected override void EnumlateItems()
+        protected override void EnumerateItems()
         {
-            EnumlateBlobDirectory(Directory.Directory, LocalPath);
+            EnumerateBlobDirectory(Directory.Directory, LocalPath);
         }
 
-        void EnumlateBlobDirectory(CloudBlobDirectory cloudDir, string localPath)
+        void EnumerateBlobDirectory(CloudBlobDirectory cloudDir, string localPath)
         {
             if (!System.IO.Directory.Exists(localPath))
                 System.IO.Directory.CreateDirectory(localPath);
@@ -76,7 +76,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                         var subDirName = strSubDirName.Substring(idx + 1);
 
                         var newLocalPath = BlobExtensions.GetPathInFolder(LocalPath, Path.Combine(localPath, subDirName));
-                        EnumlateBlobDirectory(virtDir, newLocalPath);
+                        EnumerateBlobDirectory(virtDir, newLocalPath);
                     }
                 }
                 continuationToken = resultSegment.ContinuationToken;
