@@ -27,27 +27,27 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
             }
             BlobContinuationToken continuationToken = null;
             var cloudBlobContainer = ContainerProperties.Container.Container;
-            BlobResultSegment r = null;
+            BlobResultSegment resultSegment = null;
             OperationContext opContext = new OperationContext();
             do
             {
                 // A flat listing (true) returns blobs from every virtual directory, and a null
                 // token requests the first segment.
-                r = cloudBlobContainer.ListBlobsSegmented(string.Empty, true, BlobListingDetails.All, null, continuationToken, new BlobRequestOptions() { }, opContext);
+                resultSegment = cloudBlobContainer.ListBlobsSegmented(string.Empty, true, BlobListingDetails.All, null, continuationToken, new BlobRequestOptions() { }, opContext);
                 long currentSegmentSize = 0;
                 long currentSegmentBillableSize = 0;
-                foreach (var blob in r.Results)
+                foreach (var blob in resultSegment.Results)
                 {
                     // Append blobs are tested before block blobs, and for both the billable size
                     // is taken as the full length.
                     if (blob is CloudAppendBlob)
                     {
-                        CloudAppendBlob blockBlob = blob as CloudAppendBlob;
-                        currentSegmentSize += blockBlob.Properties.Length;
+                        CloudAppendBlob appendBlob = blob as CloudAppendBlob;
+                        currentSegmentSize += appendBlob.Properties.Length;
 
                         if (CalcBillableSize)
                         {
-                            currentSegmentBillableSize += blockBlob.Properties.Length;
+                            currentSegmentBillableSize += appendBlob.Properties.Length;
                         }
 
                     } else if (blob is CloudBlockBlob)
@@ -75,7 +75,7 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
 
                 // Totals are raised once per segment so the shown values grow as each segment
                 // arrives, not blob by blob.
-                ContainerProperties.BlobsCount += r.Results.Count();
+                ContainerProperties.BlobsCount += resultSegment.Results.Count();
                 ContainerProperties.TotalSize += currentSegmentSize;
 
                 if (CalcBillableSize)
@@ -85,7 +85,7 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
 
                 // A null continuation token means the last segment was read; an empty container
                 // ends after one pass.
-                continuationToken = r.ContinuationToken;
+                continuationToken = resultSegment.ContinuationToken;
             } while (continuationToken != null);
         }
 

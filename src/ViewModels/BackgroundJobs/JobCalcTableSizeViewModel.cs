@@ -66,9 +66,9 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
             // strings are in Unicode so 2 bytes per char
             size += (dynEntity.PartitionKey.Length + dynEntity.RowKey.Length) * 2;
 
-            foreach (var KeyValuePair in dynEntity.Properties)
+            foreach (var kvPair in dynEntity.Properties)
             {
-                size += GetEntityPropertySize(KeyValuePair);
+                size += GetEntityPropertySize(kvPair);
             }
 
             return size;

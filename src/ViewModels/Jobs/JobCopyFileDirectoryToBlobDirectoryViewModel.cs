@@ -25,14 +25,14 @@ namespace AzureStorageManager.ViewModels.Jobs
         protected override void StartCopy()
         {
             CloudFileDirectory cloudDir = Source.Directory;
-            CloudBlobDirectory vmDir = Destination.Directory;
+            CloudBlobDirectory blobDir = Destination.Directory;
 
             var fileSeries = cloudDir.ListFilesAndDirectories();
             // The share uses its own policy types, so a read-only file policy with a seven-day
             // expiry signs the source links.
-            var sabp = new Microsoft.WindowsAzure.Storage.File.SharedAccessFilePolicy
+            var sabp = new SharedAccessFilePolicy
             {
-                Permissions = Microsoft.WindowsAzure.Storage.File.SharedAccessFilePermissions.Read,
+                Permissions = SharedAccessFilePermissions.Read,
                 SharedAccessExpiryTime = System.DateTimeOffset.UtcNow.AddDays(7)
             };
 
@@ -41,7 +41,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                 if (item is CloudFile)
                 {
                     var cloudFile = item as CloudFile;
-                    var blockBlob = vmDir.GetBlockBlobReference(cloudFile.Name);
+                    var blockBlob = blobDir.GetBlockBlobReference(cloudFile.Name);
                     blockBlob.StartCopy(cloudFile.GetUriWithSAS(sabp));
                     this.InvokeAsync(() => Destination.AddFile(new BlockBlobViewModel(blockBlob)));
                 }

@@ -19,8 +19,8 @@ namespace AzureStorageManager.ViewModels.Jobs
         {
             // A share that is already gone does not fail, and it is still removed from the list.
             this.Share.Share.DeleteIfExists();
-            var container = Share.Parent as FilesViewModel;
-            DispatcherHelper.UIDispatcher.InvokeAsync(() => { container.Shares.Remove(Share); });
+            var files = Share.Parent as FilesViewModel;
+            DispatcherHelper.UIDispatcher.InvokeAsync(() => { files.Shares.Remove(Share); });
         }
     }
 }

@@ -37,17 +37,17 @@ namespace AzureStorageManager.ViewModels.Jobs
             // For "C:\\data\\logs" this gives "logs". A trailing separator would give an empty
             // name.
             string folderName = Path.GetFileName(localFolder);
-            var cloudTempDir = cloudDirectory.GetDirectoryReference(folderName);
+            var newCloudDirectory = cloudDirectory.GetDirectoryReference(folderName);
             // CreateIfNotExists lets the upload go into a directory that already exists.
-            cloudTempDir.CreateIfNotExists();
+            newCloudDirectory.CreateIfNotExists();
 
             // The child view model is built before its files, so each file can point to it as
             // parent.
-            var vmTempDirectory = new ViewModels.Files.FileDirectoryViewModel(vmDirectory, cloudTempDir);
+            var newVMDirectory = new ViewModels.Files.FileDirectoryViewModel(vmDirectory, newCloudDirectory);
             
             DispatcherHelper.UIDispatcher.InvokeAsync(() =>
             {
-                vmDirectory.AddDirectory(vmTempDirectory);
+                vmDirectory.AddDirectory(newVMDirectory);
             });
 
             string[] arrFiles = System.IO.Directory.GetFiles(localFolder);
@@ -59,13 +59,13 @@ namespace AzureStorageManager.ViewModels.Jobs
                 {
                     string localFileName = Path.GetFileName(file);
                     
-                    var cloudFile = cloudTempDir.GetFileReference(localFileName);
+                    var cloudFile = newCloudDirectory.GetFileReference(localFileName);
                     cloudFile.UploadFromFile(file);
 
-                    var vmFile = new ViewModels.Files.ShareFileViewModel(vmTempDirectory, cloudFile);
+                    var vmFile = new ViewModels.Files.ShareFileViewModel(newVMDirectory, cloudFile);
                     DispatcherHelper.UIDispatcher.InvokeAsync(() =>
                     {
-                        vmTempDirectory.AddFile(vmFile);
+                        newVMDirectory.AddFile(vmFile);
                     });
                 }
             }
@@ -74,7 +74,7 @@ namespace AzureStorageManager.ViewModels.Jobs
 
             foreach(var directory in arrDirs)
             {
-                UploadFolder(directory, cloudTempDir, vmTempDirectory);
+                UploadFolder(directory, newCloudDirectory, newVMDirectory);
             }
         }
     }

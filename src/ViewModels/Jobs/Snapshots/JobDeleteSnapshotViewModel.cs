@@ -25,18 +25,18 @@ namespace AzureStorageManager.ViewModels.Jobs.Snapshots
         {
             if (Snapshot is PageBlobViewModel)
             {
-                PageBlobViewModel foo = Snapshot as PageBlobViewModel;
-                foo.PageBlob.Delete();
+                PageBlobViewModel pageSnapshot = Snapshot as PageBlobViewModel;
+                pageSnapshot.PageBlob.Delete();
             }
             else if (Snapshot is BlockBlobViewModel)
             {
-                BlockBlobViewModel foo = Snapshot as BlockBlobViewModel;
-                foo.BlockBlob.Delete();
+                BlockBlobViewModel blockSnapshot = Snapshot as BlockBlobViewModel;
+                blockSnapshot.BlockBlob.Delete();
             }
             else if (Snapshot is Blobs.AppendBlobViewModel)
             {
-                Blobs.AppendBlobViewModel foo = Snapshot as Blobs.AppendBlobViewModel;
-                foo.AppendBlob.Delete();
+                Blobs.AppendBlobViewModel appendSnapshot = Snapshot as Blobs.AppendBlobViewModel;
+                appendSnapshot.AppendBlob.Delete();
             }
         }
     }

@@ -26,18 +26,18 @@ namespace AzureStorageManager.ViewModels.Jobs.Snapshots
             // complete before the data lands.
             if (Snapshot is PageBlobViewModel)
             {
-                PageBlobViewModel foo = Snapshot as PageBlobViewModel;
-                (OriginalBlob as PageBlobViewModel).PageBlob.StartCopy(foo.PageBlob);
+                PageBlobViewModel pageSnapshot = Snapshot as PageBlobViewModel;
+                (OriginalBlob as PageBlobViewModel).PageBlob.StartCopy(pageSnapshot.PageBlob);
             }
             else if(Snapshot is BlockBlobViewModel)
             {
-                BlockBlobViewModel foo = Snapshot as BlockBlobViewModel;
-                (OriginalBlob as BlockBlobViewModel).BlockBlob.StartCopy(foo.BlockBlob);
+                BlockBlobViewModel blockSnapshot = Snapshot as BlockBlobViewModel;
+                (OriginalBlob as BlockBlobViewModel).BlockBlob.StartCopy(blockSnapshot.BlockBlob);
             }
             else if (Snapshot is Blobs.AppendBlobViewModel)
             {
-                Blobs.AppendBlobViewModel foo = Snapshot as Blobs.AppendBlobViewModel;
-                (OriginalBlob as Blobs.AppendBlobViewModel).AppendBlob.StartCopy(foo.AppendBlob);
+                Blobs.AppendBlobViewModel appendSnapshot = Snapshot as Blobs.AppendBlobViewModel;
+                (OriginalBlob as Blobs.AppendBlobViewModel).AppendBlob.StartCopy(appendSnapshot.AppendBlob);
             }
 
         }
