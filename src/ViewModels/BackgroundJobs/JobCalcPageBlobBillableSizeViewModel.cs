@@ -19,9 +19,7 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
                 return;
             }
 
-            CloudPageBlob pageBlob = pageBlobViewModel.PageBlob;
-
-            BlobProperties.BillableSize = pageBlob.GetBillableSize();
+            BlobProperties.BillableSize = pageBlobViewModel.PageBlob.GetBillableSize();
         }
 
         protected override void StartJob()

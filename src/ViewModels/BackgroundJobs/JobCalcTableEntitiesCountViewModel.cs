@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using Microsoft.WindowsAzure.Storage.Shared.Protocol;
 using Microsoft.WindowsAzure.Storage.Table;
 using System;
@@ -29,8 +30,8 @@ namespace AzureStorageManager.ViewModels.BackgroundJobs
             {
                 SelectColumns = new List<string>()
                 {
-                    "PartitionKey",
-                    "RowKey"
+                    TableConstants.PartitionKey,
+                    TableConstants.RowKey
                 }
             };
 

@@ -60,9 +60,9 @@ namespace AzureStorageManager.ViewModels.Jobs
                 {
                     if (IgnoreHidden && (File.GetAttributes(localFile) & FileAttributes.Hidden) != 0)
                         continue;
-                    var name2 = Path.GetFileName(localFile);
+                    var fileName = Path.GetFileName(localFile);
 
-                    var newCloudFile = newCloudDirectory.GetFileReference(name2);
+                    var newCloudFile = newCloudDirectory.GetFileReference(fileName);
                     // Uploads overwrite any file of the same name in the share. A file that may
                     // not be read is passed over when IgnoreAccessDenied is set.
                     try
@@ -73,20 +73,19 @@ namespace AzureStorageManager.ViewModels.Jobs
                     {
                         continue;
                     }
-                    var vmFile = new ShareFileViewModel(newCloudFile);
                 }
             }
 
             // Recursion goes depth first after the files of this folder; a subfolder that may not
             // be read is passed over when IgnoreAccessDenied is set, and otherwise stops the job.
             var localFolders = Directory.GetDirectories(localFolder);
-            foreach (var localFolder2 in localFolders)
+            foreach (var localSubFolder in localFolders)
             {
-                if (IgnoreHidden && (File.GetAttributes(localFolder2) & FileAttributes.Hidden) != 0)
+                if (IgnoreHidden && (File.GetAttributes(localSubFolder) & FileAttributes.Hidden) != 0)
                     continue;
                 try
                 {
-                    UploadFolder(localFolder2, newCloudDirectory, newVMDirectory);
+                    UploadFolder(localSubFolder, newCloudDirectory, newVMDirectory);
                 }
                 catch (UnauthorizedAccessException) when (IgnoreAccessDenied)
                 {

@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using AzureStorageManager.Resources;
 using System.Linq;
 using Microsoft.WindowsAzure.Storage.Table;
@@ -59,7 +60,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                     {
                         batchOperation.Insert(entity);
                         itemsCopied++;
-                        if (batchOperation.Count == 100)
+                        if (batchOperation.Count == TableConstants.BatchOperationCount)
                         {
                             destTable.ExecuteBatch(batchOperation);
                             batchOperation = new TableBatchOperation();

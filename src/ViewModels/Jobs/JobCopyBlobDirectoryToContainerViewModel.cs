@@ -24,8 +24,6 @@ namespace AzureStorageManager.ViewModels.Jobs
         protected override void StartCopy()
         {
             var cloudDir = Source.Directory;
-            var vmContainer = Destination;
-            var cloudContainer = vmContainer.Container;
 
             var blobs = cloudDir.ListBlobs();
             // One read-only policy with a seven-day expiry is shared by every source link in the

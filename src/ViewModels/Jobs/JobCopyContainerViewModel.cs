@@ -7,7 +7,7 @@ namespace AzureStorageManager.ViewModels.Jobs
     /// <summary>
     /// Copies every blob in one container into another with the same blob names.
     /// </summary>
-    internal class JobCopyContainerViewModel : MultiplyThreadJobViewModel<BlobCopyModel2>
+    internal class JobCopyContainerViewModel : MultiplyThreadJobViewModel<BlobCopyModel>
     {
         public override string Name
         {
@@ -47,14 +47,14 @@ namespace AzureStorageManager.ViewModels.Jobs
                 foreach (var b in resultSegment.Results)
                 {
                     var blob = b as ICloudBlob;
-                    BlobCopyModel2 copyModel = null;
+                    BlobCopyModel copyModel = null;
                     if (isRootCopy)
                     {
-                        copyModel = new BlobCopyModel2 { BlobName = blob.Name,  SourceBlobUri = blob.Uri, Type = blob.BlobType };
+                        copyModel = new BlobCopyModel { BlobName = blob.Name,  SourceBlobUri = blob.Uri, Type = blob.BlobType };
                     }
                     else
                     {
-                        copyModel = new BlobCopyModel2 { BlobName = blob.Name, SourceBlobUri = blob.GetUriWithSAS(blobSab), Type = blob.BlobType };
+                        copyModel = new BlobCopyModel { BlobName = blob.Name, SourceBlobUri = blob.GetUriWithSAS(blobSab), Type = blob.BlobType };
                     }
 
                     this.EnqueueItem(copyModel);
@@ -65,7 +65,7 @@ namespace AzureStorageManager.ViewModels.Jobs
             while (token != null);
         }
 
-        protected override void ProcessItem(BlobCopyModel2 item)
+        protected override void ProcessItem(BlobCopyModel item)
         {
             var destContainer = this.Destination.Container;
 
@@ -87,14 +87,5 @@ namespace AzureStorageManager.ViewModels.Jobs
                     return;
             }
         }
-    }
-
-    internal class BlobCopyModel2
-    {
-        public System.Uri SourceBlobUri { get; set; }
-
-        public string BlobName { get; set; }
-
-        public BlobType Type { get; set; }
     }
 }

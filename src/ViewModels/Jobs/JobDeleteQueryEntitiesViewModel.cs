@@ -8,7 +8,7 @@ using System.Windows;
 namespace AzureStorageManager.ViewModels.Jobs
 {
     /// <summary>
-    /// Jobs that delete quering entities.
+    /// Jobs that delete querying entities.
     /// </summary>
     internal class JobDeleteQueryEntitiesViewModel : MultiplyThreadJobViewModel<DynamicTableEntity>
     {
@@ -46,7 +46,7 @@ namespace AzureStorageManager.ViewModels.Jobs
             // not guaranteed, so the deletes depend on the returned ETag.
             var query = new TableQuery
             {
-                SelectColumns = new List<string>() { "PartitionKey", "RowKey" },
+                SelectColumns = new List<string>() { TableConstants.PartitionKey, TableConstants.RowKey },
                 FilterString = this.FilterString,
             };
             // This runs the query once more without reading the results; the paged loop below is

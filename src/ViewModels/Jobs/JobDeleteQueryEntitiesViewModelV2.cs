@@ -1,4 +1,5 @@
 using AzureStorageManager.Common;
+using AzureStorageManager.Constants;
 using AzureStorageManager.Models;
 using Microsoft.WindowsAzure.Storage.Table;
 using System;
@@ -11,7 +12,7 @@ using System.Windows;
 namespace AzureStorageManager.ViewModels.Jobs
 {
     /// <summary>
-    /// Jobs that delete quering entities.
+    /// Jobs that delete querying entities.
     /// </summary>
     internal class JobDeleteQueryEntitiesViewModelV2 : BatchJobViewModel
     {
@@ -46,7 +47,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                 {
                     // Each batch holds at most 100 entities, all with the same PartitionKey, as
                     // entity group transactions require.
-                    if (batch.Count < 100)
+                    if (batch.Count < TableConstants.BatchOperationCount)
                     {
                         if(string.IsNullOrEmpty(pk) || pk == r.PartitionKey)
                         {
@@ -84,7 +85,7 @@ namespace AzureStorageManager.ViewModels.Jobs
             var cloudTable = Table.Table;
             var query = new TableQuery
             {
-                SelectColumns = new List<string>() { "PartitionKey", "RowKey" },
+                SelectColumns = new List<string>() { TableConstants.PartitionKey, TableConstants.RowKey },
                 FilterString = this.FilterString,
             };
             cloudTable.ExecuteQuery(query);

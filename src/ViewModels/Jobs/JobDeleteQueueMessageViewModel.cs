@@ -10,7 +10,7 @@ namespace AzureStorageManager.ViewModels.Jobs
     {
         public override string Name
         {
-            get { return string.Format("Delete Queue Message"); }
+            get { return "Delete Queue Message"; }
         }
 
         public ViewModels.Queues.QueueMessageViewModel QueueMessage { get; set; }

@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using AzureStorageManager.ViewModels.Tables;
 using Microsoft.WindowsAzure.Storage.Table;
 using System.Collections.Generic;
@@ -40,7 +41,7 @@ namespace AzureStorageManager.ViewModels.Jobs
                 foreach(var te in g)
                 {
                     // Example: 230 entities in one partition go out as batches of 100, 100 and 30.
-                    if (lst.Count < 100)
+                    if (lst.Count < TableConstants.BatchOperationCount)
                     {
                         lst.Add(te);
                     }
