@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using Microsoft.WindowsAzure.Storage.Blob;
 using System;
 using System.Collections.Generic;
@@ -109,16 +110,16 @@ namespace AzureStorageManager.ViewModels
                 // for later calls.
                 if (collectionGroupPolicies == null)
                 {
-                    TreeItemViewModel tmpVM = Blob.Parent;
-                    while (!(tmpVM is ContainerViewModel))
+                    TreeItemViewModel ancestor = Blob.Parent;
+                    while (!(ancestor is ContainerViewModel))
                     {
-                        tmpVM = tmpVM.Parent;
+                        ancestor = ancestor.Parent;
                     }
 
-                    if (tmpVM is ContainerViewModel)
+                    if (ancestor is ContainerViewModel)
                     {
-                        ContainerViewModel vm = tmpVM as ContainerViewModel;
-                        collectionGroupPolicies = vm.Properties.GroupPolicies;
+                        ContainerViewModel vmContainer = ancestor as ContainerViewModel;
+                        collectionGroupPolicies = vmContainer.Properties.GroupPolicies;
                     }
                 }
 
@@ -174,7 +175,7 @@ namespace AzureStorageManager.ViewModels
         public override void GenerateUriWithSASToken()
         {
             // The "(None)" entry counts the same as no selection.
-            string groupPolicyIdentifier = SelectedGroupPolicy == null || "(None)".Equals(SelectedGroupPolicy.Key) ? null : SelectedGroupPolicy.Key;
+            string groupPolicyIdentifier = SelectedGroupPolicy == null || GroupPolicyConstants.None.Equals(SelectedGroupPolicy.Key) ? null : SelectedGroupPolicy.Key;
             SharedAccessBlobPolicy policy = null;
 
             if (String.IsNullOrWhiteSpace(groupPolicyIdentifier))
@@ -182,8 +183,8 @@ namespace AzureStorageManager.ViewModels
                 policy = new SharedAccessBlobPolicy()
                 {
                     Permissions = this.Permissions,
-                    SharedAccessExpiryTime = this.SharedAccessExpiryTime == null ? (DateTimeOffset?)null : (DateTimeOffset)this.SharedAccessExpiryTime,
-                    SharedAccessStartTime = this.SharedAccessStartTime == null ? (DateTimeOffset?)null : (DateTimeOffset)this.SharedAccessStartTime
+                    SharedAccessExpiryTime = this.SharedAccessExpiryTime,
+                    SharedAccessStartTime = this.SharedAccessStartTime
                 };
                 this.UriWithSASToken = GetUriWithSASToken(policy, null, null, protocols, IPAddressOrRange);
             }
@@ -194,8 +195,8 @@ namespace AzureStorageManager.ViewModels
                 // refuses a token that repeats a field of its stored policy.
                 policy = new SharedAccessBlobPolicy()
                 {
-                    SharedAccessExpiryTime = this.SharedAccessExpiryTime == null ? (DateTimeOffset?)null : (DateTimeOffset)this.SharedAccessExpiryTime,
-                    SharedAccessStartTime = this.SharedAccessStartTime == null ? (DateTimeOffset?)null : (DateTimeOffset)this.SharedAccessStartTime                    
+                    SharedAccessExpiryTime = this.SharedAccessExpiryTime,
+                    SharedAccessStartTime = this.SharedAccessStartTime                    
                 };
                 if (SelectedGroupPolicy.SharedAccessExpiryTime != null) policy.SharedAccessExpiryTime = null;
                 if (SelectedGroupPolicy.SharedAccessStartTime != null) policy.SharedAccessStartTime = null;

@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using AzureStorageManager.ViewModels.BackgroundJobs;
 using AzureStorageManager.ViewModels.Jobs;
 using AzureStorageManager.ViewModels.Jobs.Permissions;
@@ -72,7 +73,7 @@ namespace AzureStorageManager.ViewModels
 
             // "(None)" is the placeholder entry that UIRefresh adds first. Choosing it, or
             // choosing nothing, signs the link without a stored policy.
-            string groupPolicyIdentifier = this.SelectedGroupPolicy == null || this.SelectedGroupPolicy.Key == "(None)" ? null : this.SelectedGroupPolicy.Key;
+            string groupPolicyIdentifier = this.SelectedGroupPolicy == null || this.SelectedGroupPolicy.Key == GroupPolicyConstants.None ? null : this.SelectedGroupPolicy.Key;
             // The service refuses a token that repeats a field of its stored policy.
             if (groupPolicyIdentifier != null)
             {
@@ -262,7 +263,7 @@ namespace AzureStorageManager.ViewModels
 
             // This placeholder must stay first and keep the exact text "(None)", because the SAS
             // generation compares against it.
-            this.collectionGroupPolicies.Add(new SharedAccessPolicyForContainerViewModel(@"(None)", null));
+            this.collectionGroupPolicies.Add(new SharedAccessPolicyForContainerViewModel(GroupPolicyConstants.None, null));
 
             // Each list gets its own view model instance per policy.
             foreach (var sap in this.internalSAPs)

@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using AzureStorageManager.ViewModels.Files;
 using AzureStorageManager.ViewModels.Jobs.Metadata;
 using Microsoft.WindowsAzure.Storage;
@@ -268,7 +269,7 @@ namespace AzureStorageManager.ViewModels
             // These headers are empty, so the link overrides no response headers.
             SharedAccessFileHeaders headers = new SharedAccessFileHeaders();
             // The "(None)" entry or no selection means the link is signed without a stored policy.
-            var groupPolicy = this.SelectedGroupPolicy == null || @"(None)".Equals(this.SelectedGroupPolicy.Key) ? null : this.SelectedGroupPolicy.Key;
+            var groupPolicy = this.SelectedGroupPolicy == null || GroupPolicyConstants.None.Equals(this.SelectedGroupPolicy.Key) ? null : this.SelectedGroupPolicy.Key;
             // The service refuses a token that repeats a field of its stored policy.
             if (groupPolicy != null)
             {

@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Queue;
 using Microsoft.WindowsAzure.Storage.Shared.Protocol;
@@ -247,21 +248,21 @@ namespace AzureStorageManager.ViewModels
             // A null start or expiry stays null, so that bound is left out of the token.
             SharedAccessQueuePolicy policy = new SharedAccessQueuePolicy
             {
-                SharedAccessExpiryTime = this.SharedAccessExpiryTime == null ? (DateTimeOffset?)null : this.SharedAccessExpiryTime.Value,
-                SharedAccessStartTime = this.SharedAccessStartTime == null ? (DateTimeOffset?)null : this.SharedAccessStartTime.Value,
+                SharedAccessExpiryTime = this.SharedAccessExpiryTime,
+                SharedAccessStartTime = this.SharedAccessStartTime,
                 Permissions = this.Permissions
             };
 
             // A group key of "(None)" counts as no stored policy, so only the ad hoc values here
             // make up the token. With a stored policy, the values it sets itself are left out, as
             // the service refuses a token that repeats them.
-            if (this.SelectedGroupPolicy != null && !"(None)".Equals(this.SelectedGroupPolicy.Key))
+            if (this.SelectedGroupPolicy != null && !GroupPolicyConstants.None.Equals(this.SelectedGroupPolicy.Key))
             {
                 if (this.SelectedGroupPolicy.Permissions != SharedAccessQueuePermissions.None) policy.Permissions = SharedAccessQueuePermissions.None;
                 if (this.SelectedGroupPolicy.SharedAccessExpiryTime != null) policy.SharedAccessExpiryTime = null;
                 if (this.SelectedGroupPolicy.SharedAccessStartTime != null) policy.SharedAccessStartTime = null;
             }
-            this.UriWithSASToken = queue.GetUriWithSASToken(policy, this.SelectedGroupPolicy == null || ("(None)".Equals(this.SelectedGroupPolicy.Key)) ? null : this.SelectedGroupPolicy.Key, this.protocols, this.IPAddressOrRange);
+            this.UriWithSASToken = queue.GetUriWithSASToken(policy, this.SelectedGroupPolicy == null || (GroupPolicyConstants.None.Equals(this.SelectedGroupPolicy.Key)) ? null : this.SelectedGroupPolicy.Key, this.protocols, this.IPAddressOrRange);
         }
 
         public QueuePropertiesViewModel(QueueViewModel vmQueue)
@@ -284,7 +285,7 @@ namespace AzureStorageManager.ViewModels
         {
             collectionSAPs.Clear();
             collectionGroupPolicies.Clear();
-            collectionGroupPolicies.Add(new SharedAccessPolicyForQueueViewModel("(None)", null));
+            collectionGroupPolicies.Add(new SharedAccessPolicyForQueueViewModel(GroupPolicyConstants.None, null));
             foreach (var item in this.internalSAPs)
             {
                 collectionGroupPolicies.Add(new SharedAccessPolicyForQueueViewModel(item.Key, item.Value));

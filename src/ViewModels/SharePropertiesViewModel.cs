@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using AzureStorageManager.Helpers;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.File;
@@ -307,8 +308,8 @@ namespace AzureStorageManager.ViewModels
             // stays null so the token leaves that bound out.
             SharedAccessFilePolicy policy = new SharedAccessFilePolicy
             {
-                SharedAccessExpiryTime = this.SharedAccessExpiryTime == null ? (DateTimeOffset?)null : this.SharedAccessExpiryTime.Value,
-                SharedAccessStartTime = this.SharedAccessStartTime == null ? (DateTimeOffset?)null : this.SharedAccessStartTime.Value,
+                SharedAccessExpiryTime = this.SharedAccessExpiryTime,
+                SharedAccessStartTime = this.SharedAccessStartTime,
                 Permissions = this.Permissions
             };
 
@@ -316,13 +317,13 @@ namespace AzureStorageManager.ViewModels
             // carries only the ad hoc start, expiry and permissions set here. With a stored
             // policy, the values it sets itself are left out, as the service refuses a token that
             // repeats them.
-            if (this.SelectedGroupPolicy != null && !"(None)".Equals(this.SelectedGroupPolicy.Key))
+            if (this.SelectedGroupPolicy != null && !GroupPolicyConstants.None.Equals(this.SelectedGroupPolicy.Key))
             {
                 if (this.SelectedGroupPolicy.Permissions != SharedAccessFilePermissions.None) policy.Permissions = SharedAccessFilePermissions.None;
                 if (this.SelectedGroupPolicy.SharedAccessExpiryTime != null) policy.SharedAccessExpiryTime = null;
                 if (this.SelectedGroupPolicy.SharedAccessStartTime != null) policy.SharedAccessStartTime = null;
             }
-            this.UriWithSASToken = Share.GetUriWithSASToken(policy, this.SelectedGroupPolicy == null || ("(None)".Equals(this.SelectedGroupPolicy.Key)) ? null : this.SelectedGroupPolicy.Key, this.protocols, this.IPAddressOrRange);
+            this.UriWithSASToken = Share.GetUriWithSASToken(policy, this.SelectedGroupPolicy == null || (GroupPolicyConstants.None.Equals(this.SelectedGroupPolicy.Key)) ? null : this.SelectedGroupPolicy.Key, this.protocols, this.IPAddressOrRange);
         }
 
         /// <summary>
@@ -364,7 +365,7 @@ namespace AzureStorageManager.ViewModels
             // Assumes the share sits under a FilesViewModel whose parent is a StorageViewModel;
             // any other parent chain throws a null reference here.
             StorageViewModel vmStorage = (vmShare.Parent as FilesViewModel).Parent as StorageViewModel;
-            StorageAccountViewModel jobParam = vmStorage.StorageAccount;
+            StorageAccountViewModel account = vmStorage.StorageAccount;
 
             // Two-line script: store the credential with cmdkey, then map drive Z so the mapping
             // can reuse it.
@@ -374,7 +375,7 @@ namespace AzureStorageManager.ViewModels
             builder.AppendLine();
             builder.AppendFormat(netUseCommand, endpoint, vmShare.Name, "Z");
             this.PersistedCommands = builder.ToString();
-            this.NetUseCommands = string.Format(FullNetUseCommand, endpoint, vmShare.Name, jobParam.StorageName, jobParam.StorageKey, "Z");
+            this.NetUseCommands = string.Format(FullNetUseCommand, endpoint, vmShare.Name, account.StorageName, account.StorageKey, "Z");
         }
         public override void BackgroundLoading()
         {
@@ -402,7 +403,7 @@ namespace AzureStorageManager.ViewModels
             collectionSAPs.Clear();
             collectionGroupPolicies.Clear();
             // "(None)" is always the first group entry, so a group can be explicitly unselected.
-            collectionGroupPolicies.Add(new SharedAccessPolicyForShareViewModel("(None)", null));
+            collectionGroupPolicies.Add(new SharedAccessPolicyForShareViewModel(GroupPolicyConstants.None, null));
             foreach (var item in internalSAPs)
             {
                 collectionGroupPolicies.Add(new SharedAccessPolicyForShareViewModel(item.Key, item.Value));

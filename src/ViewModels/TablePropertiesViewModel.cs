@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -143,7 +144,7 @@ namespace AzureStorageManager.ViewModels
             // "(None)" stays first in GroupPolicies; GenerateUrlWithSASToken maps it to no stored
             // policy.
             GroupPolicies.Add(
-                new SharedAccessPolicyForTableViewModel("(None)"));
+                new SharedAccessPolicyForTableViewModel(GroupPolicyConstants.None));
 
             foreach (var sap in internalSAPs)
             {
@@ -454,7 +455,7 @@ namespace AzureStorageManager.ViewModels
                                                  };
             // No selection and the "(None)" entry both mean no stored policy; the comparison is
             // ordinal, so "(none)" would be taken as a policy key.
-            string groupPolicyIdentifier = (SelectedGroupPolicy == null || "(None)".Equals(SelectedGroupPolicy.Key, StringComparison.Ordinal))
+            string groupPolicyIdentifier = (SelectedGroupPolicy == null || GroupPolicyConstants.None.Equals(SelectedGroupPolicy.Key, StringComparison.Ordinal))
                 ? null : SelectedGroupPolicy.Key;
             // The service refuses a token that repeats a field of its stored policy.
             if (groupPolicyIdentifier != null)
