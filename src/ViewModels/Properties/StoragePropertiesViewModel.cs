@@ -18,7 +18,7 @@ namespace AzureStorageManager.ViewModels.Properties
             Storage = vmStorage;
             // Computed once at construction, so a view model kept open counts the 24 hours from
             // creation, not from link generation.
-            SharedAccessExpiryTime = (DateTimeOffset)DateTimeOffset.UtcNow.AddHours(24);
+            SharedAccessExpiryTime = DateTimeOffset.UtcNow.AddHours(24);
             services = SharedAccessAccountServices.Blob | SharedAccessAccountServices.File;
             resourceTypes = SharedAccessAccountResourceTypes.Service;
             permissions = SharedAccessAccountPermissions.List;
@@ -182,7 +182,7 @@ namespace AzureStorageManager.ViewModels.Properties
             get
             {
                 // True only when a value is present and has the HttpsOnly bit.
-                return protocols.HasValue && (protocols.Value & SharedAccessProtocol.HttpsOnly) == SharedAccessProtocol.HttpsOnly; ;
+                return protocols.HasValue && (protocols.Value & SharedAccessProtocol.HttpsOnly) == SharedAccessProtocol.HttpsOnly;
             }
             // True sets HttpsOnly; false sets no protocol restriction.
             set
@@ -200,7 +200,7 @@ namespace AzureStorageManager.ViewModels.Properties
             get
             {
                 // A null protocol counts as HTTPS or HTTP.
-                return !this.protocols.HasValue || (this.protocols.Value & SharedAccessProtocol.HttpsOrHttp) == SharedAccessProtocol.HttpsOrHttp; ;
+                return !this.protocols.HasValue || (this.protocols.Value & SharedAccessProtocol.HttpsOrHttp) == SharedAccessProtocol.HttpsOrHttp;
             }
             set
             {
@@ -407,7 +407,7 @@ namespace AzureStorageManager.ViewModels.Properties
         {
             // Copies the current settings at the moment of the call; later changes need a new call
             // to update the link.
-            SharedAccessAccountPolicy safp = new SharedAccessAccountPolicy()
+            SharedAccessAccountPolicy policy = new SharedAccessAccountPolicy()
             {
                 IPAddressOrRange = IPAddressOrRange,
                 Permissions = Permissions,
@@ -418,7 +418,7 @@ namespace AzureStorageManager.ViewModels.Properties
                 SharedAccessStartTime = SharedAccessStartTime
             };
             // Setting the property raises change notification only when the token string differs.
-            this.UriWithSASToken = Storage.GetAccountSAS(safp);
+            this.UriWithSASToken = Storage.GetAccountSAS(policy);
         }
 
         string uriWithSASToken;
