@@ -6,6 +6,7 @@ namespace AzureStorageManager.ViewModels
     using Microsoft.WindowsAzure.Storage;
     using Microsoft.WindowsAzure.Storage.Blob;
 
+    using Constants;
     using Interfaces;
     using ViewModels.Blobs;
 
@@ -101,12 +102,12 @@ namespace AzureStorageManager.ViewModels
 
                 if (!string.IsNullOrWhiteSpace(name))
                 {
-                    snapShotMetadata.Add("Name", name);
+                    snapShotMetadata.Add(SnapshotMetadata.Name, name);
                 }
 
                 if (!string.IsNullOrWhiteSpace(description))
                 {
-                    snapShotMetadata.Add("Description", description);
+                    snapShotMetadata.Add(SnapshotMetadata.Description, description);
                 }
             }
             return snapShotMetadata;

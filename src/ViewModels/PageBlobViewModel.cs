@@ -77,10 +77,9 @@ namespace AzureStorageManager.ViewModels
             {
                 if (base.BillableSize == long.MinValue)
                 {
-                    // 5 * 1024 * 1024 * 1024L is 5,368,709,120 bytes (5 GiB); the L suffix makes
-                    // the product long so it does not overflow int. Blobs of that size or more
-                    // pass the known size to GetBillableSize.
-                    if (Size < 5 * 1024 * 1024 * 1024L)
+                    // Blobs of one page-range window (5 GiB) or more pass the known size to
+                    // GetBillableSize.
+                    if (Size < BlobExtensions.RangeSize)
                         base.BillableSize = PageBlob.GetBillableSize();
                     else
                         base.BillableSize = PageBlob.GetBillableSize(Size);

@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using System;
 using System.Collections.Generic;
 using SDKBlob = Microsoft.WindowsAzure.Storage.Blob;
@@ -53,13 +54,13 @@ namespace AzureStorageManager.ViewModels.Blobs
             // property null.
             if (metadata != null)
             {
-                if (metadata.ContainsKey("Name"))
+                if (metadata.ContainsKey(SnapshotMetadata.Name))
                 {
-                    SnapshotName = metadata["Name"];
+                    SnapshotName = metadata[SnapshotMetadata.Name];
                 }
-                if (metadata.ContainsKey("Description"))
+                if (metadata.ContainsKey(SnapshotMetadata.Description))
                 {
-                    SnapshotDescription = metadata["Description"];
+                    SnapshotDescription = metadata[SnapshotMetadata.Description];
                 }
             }
         }

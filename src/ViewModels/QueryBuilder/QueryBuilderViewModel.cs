@@ -1,3 +1,4 @@
+using AzureStorageManager.Constants;
 using Microsoft.WindowsAzure.Storage.Table;
 using System;
 using System.Collections.Generic;
@@ -34,9 +35,9 @@ namespace AzureStorageManager.ViewModels.QueryBuilder
             vmTable = table;
 
             // Only the three system properties are offered as filter targets.
-            collectionProperties.Add(new PropertyViewModel() { Name = "PartitionKey", PropertyType = EdmType.String });
-            collectionProperties.Add(new PropertyViewModel() { Name = "RowKey", PropertyType = EdmType.String });
-            collectionProperties.Add(new PropertyViewModel() { Name = "Timestamp", PropertyType = EdmType.DateTime });
+            collectionProperties.Add(new PropertyViewModel() { Name = TableConstants.PartitionKey, PropertyType = EdmType.String });
+            collectionProperties.Add(new PropertyViewModel() { Name = TableConstants.RowKey, PropertyType = EdmType.String });
+            collectionProperties.Add(new PropertyViewModel() { Name = TableConstants.Timestamp, PropertyType = EdmType.DateTime });
 
             collectionClauses.Add(new ClauseViewModel(this));
 
