@@ -42,7 +42,6 @@ namespace AzureStorageManager.ViewModels
         {
             lstShares.Clear();
 
-            var vmStorageParent = Parent as StorageViewModel;
             var acc = GetCloudStorageAccount();
             var client = acc.CreateCloudFileClient();
             FileClient = client;
@@ -53,9 +52,9 @@ namespace AzureStorageManager.ViewModels
             {
                 var segmentedList = client.ListSharesSegmented(null, ShareListingDetails.Metadata,
                                                                GlobalConstants.SharesPerFetch, continueToken, null, null);
-                foreach (var blob in segmentedList.Results)
+                foreach (var share in segmentedList.Results)
                 {
-                    lstShares.Add(new ShareViewModel(blob));
+                    lstShares.Add(new ShareViewModel(share));
                 }
                 continueToken = segmentedList.ContinuationToken;
             } while (continueToken != null);

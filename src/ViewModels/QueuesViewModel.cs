@@ -33,7 +33,6 @@ namespace AzureStorageManager.ViewModels
         {
             lstQueues.Clear();
 
-            var vmStorageParent = Parent as StorageViewModel;
             var acc = GetCloudStorageAccount();
             var client = acc.CreateCloudQueueClient();
             QueueClient = client;

@@ -205,11 +205,11 @@ namespace AzureStorageManager.ViewModels
             {
                 if (UsingAccountKey)
                 {
-                    ContainerResultSegment containerList = await CloudStorageAccount.Parse(StorageConnectionString).CreateCloudBlobClient().ListContainersSegmentedAsync(null);                    
+                    await CloudStorageAccount.Parse(StorageConnectionString).CreateCloudBlobClient().ListContainersSegmentedAsync(null);
                 }
                 else if (UsingSASToken)
                 {
-                    ContainerResultSegment containerList = await new CloudStorageAccount(new StorageCredentials(SASToken), StorageName, DnsSuffix, Https)
+                    await new CloudStorageAccount(new StorageCredentials(SASToken), StorageName, DnsSuffix, Https)
                         .CreateCloudBlobClient().ListContainersSegmentedAsync(null);
                 }
 

@@ -32,7 +32,6 @@ namespace AzureStorageManager.ViewModels
         {
             lstTables.Clear();
 
-            var vmStorageParent = Parent as StorageViewModel;
             var acc = GetCloudStorageAccount();
             var client = acc.CreateCloudTableClient();
             TableClient = client;
