@@ -9,7 +9,7 @@ namespace AzureStorageManager.Selectors
     /// Picks a tree template by view model type. The first matching check wins, so keep specific
     /// types ahead of broader ones.
     /// </summary>
-    internal class ItemTempalteSelector : DataTemplateSelector
+    internal class ItemTemplateSelector : DataTemplateSelector
     {
         public DataTemplate TableTemplate { get; set; }
         public DataTemplate BlobsTemplate { get; set; }
@@ -17,7 +17,7 @@ namespace AzureStorageManager.Selectors
         public DataTemplate QueueTemplate { get; set; }
         public DataTemplate FilesTemplate { get; set; }
 
-        public DataTemplate StorageTempalte { get; set; }
+        public DataTemplate StorageTemplate { get; set; }
         public DataTemplate StorageTypeTemplate { get; set; }
 
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
@@ -40,7 +40,7 @@ namespace AzureStorageManager.Selectors
                 return FilesTemplate;
 
             if (item is StorageViewModel)
-                return StorageTempalte;
+                return StorageTemplate;
             
 
             // Category nodes that group an account's blobs, queues, tables or files.
