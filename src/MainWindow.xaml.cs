@@ -68,14 +68,14 @@ namespace AzureStorageManager
 			var item = e.OriginalSource as TreeViewItem;
 			if (item != null)
 			{
-				var viewModel = item.DataContext as FolderViewModel;
+				var vmFolder = item.DataContext as FolderViewModel;
 				// Expanding an item that is already loaded or still loading does nothing, so
 				// repeated expands never start overlapping refreshes. Existing children are
 				// dropped before the refresh repopulates the list.
-				if (viewModel != null && !viewModel.IsLoaded && !viewModel.IsLoading)
+				if (vmFolder != null && !vmFolder.IsLoaded && !vmFolder.IsLoading)
 				{
-					viewModel.Folders.Clear();
-					viewModel.AsyncRefresh();
+					vmFolder.Folders.Clear();
+					vmFolder.AsyncRefresh();
 				}
 			}
 		}
@@ -396,7 +396,7 @@ namespace AzureStorageManager
 			openDialog.IsFolderPicker = true;
 			if (openDialog.ShowDialog() == CommonFileDialogResult.Ok)
 			{
-				// The toolbar download uses the parallel container job. btnDownloadContaienr_Click
+				// The toolbar download uses the parallel container job. btnDownloadContainer_Click
 				// uses JobDownloadContainerViewModel instead.
 				var vmJob = new JobDownloadContainerParallelViewModel
 				{			
@@ -428,13 +428,13 @@ namespace AzureStorageManager
 
 		void NewQueue()
 		{
-			var queues = viewModel.SelectedFolder as AzureStorageManager.ViewModels.QueuesViewModel;
+			var queues = viewModel.SelectedFolder as QueuesViewModel;
 			if (queues == null) return;
 			var window = new NewQueueWindow {Owner = this };
 			if (window.ShowDialog() == true)
 			{
 				var vmJob = new JobCreateQueueViewModel { 
-					Queues = viewModel.SelectedFolder as AzureStorageManager.ViewModels.QueuesViewModel,
+					Queues = viewModel.SelectedFolder as QueuesViewModel,
 					QueueName = window.QueueName
 				};
 				viewModel.Jobs.Add(vmJob);
@@ -445,13 +445,13 @@ namespace AzureStorageManager
 
 		void DeleteQueue()
 		{
-			var queue = viewModel.SelectedFolder as AzureStorageManager.ViewModels.QueueViewModel;
+			var queue = viewModel.SelectedFolder as QueueViewModel;
 			
 			if (queue == null) return;
 			if (!MessageBoxHelper.DeleteConfirmed(StringResources.MessageConfirmDeleteQueue, queue.Name)) return;
 			var vmJob = new JobDeleteQueueViewModel { 
 				Queue = queue, 
-				Queues = queue.Parent as    AzureStorageManager.ViewModels.QueuesViewModel
+				Queues = queue.Parent as QueuesViewModel
 			};
 			viewModel.Jobs.Add(vmJob);
 
@@ -460,7 +460,7 @@ namespace AzureStorageManager
 
 		private void btnNewQueueMessage_Click(object sender, RoutedEventArgs e)
 		{
-			var queue = viewModel.SelectedFolder as AzureStorageManager.ViewModels.QueueViewModel;
+			var queue = viewModel.SelectedFolder as QueueViewModel;
 			if (queue == null) { return; }
 			var window = new NewQueueMessageWindow {Owner = this };
 			if (window.ShowDialog() == true)
@@ -482,7 +482,7 @@ namespace AzureStorageManager
 
 		private void btnDeleteQueueMessage_Click(object sender, RoutedEventArgs e)
 		{
-			var queue = viewModel.SelectedFolder as AzureStorageManager.ViewModels.QueueViewModel;
+			var queue = viewModel.SelectedFolder as QueueViewModel;
 			if (queue == null) { return; }
 			// Nothing is queued unless a queue and one of its messages are both selected.
 			if (queue.SelectedMessage == null) { return; }
@@ -546,7 +546,7 @@ namespace AzureStorageManager
 
 		private void btnQueueProperty_Click(object sender, RoutedEventArgs e)
 		{
-			var queue = viewModel.SelectedFolder as AzureStorageManager.ViewModels.QueueViewModel;
+			var queue = viewModel.SelectedFolder as QueueViewModel;
 			if (queue == null) return;
 
 			var newWindow = new PropQueueWindow {
@@ -561,8 +561,8 @@ namespace AzureStorageManager
 
 		private void mnuImportExport_Click(object sender, RoutedEventArgs e)
 		{
-			var viewModel = new ImportExportViewModel(this.viewModel);
-			var newWindow = new ImportExportWindow { Owner = this, DataContext = viewModel };
+			var vmImportExport = new ImportExportViewModel(this.viewModel);
+			var newWindow = new ImportExportWindow { Owner = this, DataContext = vmImportExport };
 			if (newWindow.ShowDialog() == true)
 			{
 
@@ -586,7 +586,7 @@ namespace AzureStorageManager
 			newWindow.ShowDialog();
 		}
 
-		private void btnDownloadContaienr_Click(object sender, RoutedEventArgs e)
+		private void btnDownloadContainer_Click(object sender, RoutedEventArgs e)
 		{
 			if (viewModel.SelectedFolder == null ||
 			    !(viewModel.SelectedFolder is ContainerViewModel))
