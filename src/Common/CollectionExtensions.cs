@@ -7,9 +7,9 @@ namespace AzureStorageManager.Common
 {
     static class CollectionExtensions
     {
-        public static bool IsNullOrEmpty(IEnumerable iEnumer)
+        public static bool IsNullOrEmpty(IEnumerable enumerable)
         {
-            return iEnumer == null || !iEnumer.GetEnumerator().MoveNext();
+            return enumerable == null || !enumerable.GetEnumerator().MoveNext();
         }
 
         /// <summary>

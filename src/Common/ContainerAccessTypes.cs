@@ -16,9 +16,9 @@ namespace AzureStorageManager.Common
         {
             _AccessTypes = new ObservableCollection<BlobContainerPublicAccessType>();
 
-            foreach (var via in Enum.GetValues(typeof(BlobContainerPublicAccessType)))
+            foreach (var accessType in Enum.GetValues(typeof(BlobContainerPublicAccessType)))
             {
-                _AccessTypes.Add((BlobContainerPublicAccessType)via);
+                _AccessTypes.Add((BlobContainerPublicAccessType)accessType);
             }
         }
 

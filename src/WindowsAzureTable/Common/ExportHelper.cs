@@ -20,8 +20,8 @@ namespace WindowsAzureTable.Common
             sbTmpl.Append(tablename);
             sbTmpl.Append("](");
 
-            var propertys = typeof (T).GetProperties();
-            foreach (var propertyInfo in propertys)
+            var properties = typeof (T).GetProperties();
+            foreach (var propertyInfo in properties)
             {
                 sbTmpl.AppendFormat("[{0}] ", propertyInfo.Name);
                 var dtPropType = ConvertToSQLDataType(propertyInfo.PropertyType);
